@@ -1,0 +1,63 @@
+using UnityEngine;
+
+/// <summary>
+/// 是否启用调试模式
+/// </summary>
+public static class DebugManager
+{
+    //通过enableLog这个bool开关管理，不需要输出日志时
+    //把它的值改为false就可以了  
+    private static bool enableLog = true;
+
+
+    /// <summary>
+    /// message is passed as a format string, so literal braces must be doubled as {{ }}. All output
+    /// stops when enableLog is false.
+    /// </summary>
+    public static void Log(string message, bool isUpload = false)
+    {
+        if (enableLog)
+        {
+            Debug.LogFormat(message);
+        }
+    }
+    /// <summary>
+    /// Formats with args only when enableLog is true.
+    /// </summary>
+    public static void Log(string format, params object[] args)
+    {
+        if (enableLog)
+        {
+            Debug.LogFormat(format, args);
+        }
+    }
+    public static void LogError(string message, bool isUpload = false)
+    {
+        if (enableLog)
+        {
+            Debug.LogErrorFormat(message);
+        }
+    }
+    public static void LogError(string format, params object[] args)
+    {
+        if (enableLog)
+        {
+            Debug.LogErrorFormat(format, args);
+        }
+    }
+    public static void LogWarning(string message, bool isUpload = false)
+    {
+        if (enableLog)
+        {
+            Debug.LogWarningFormat(message);
+        }
+    }
+    public static void LogWarning(string format, params object[] args)
+    {
+        if (enableLog)
+        {
+            Debug.LogWarningFormat(format, args);
+        }
+    }
+
+}
