@@ -1,6 +1,5 @@
 using System;
 using DG.Tweening;
-using Mx.Music;
 using FenraTo.Audio;
 using FenraTo.Data;
 using FenraTo.UI;

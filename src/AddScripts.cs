@@ -4,7 +4,6 @@ using UnityEngine.UI;
 using Brinofen.Common;
 using Mx.Res;
 using FenraTo.Audio;
-using FenraTo.Tools;
 using FenraTo.UI;
 using FenraTo.Data;
 
@@ -50,7 +49,7 @@ public class AddScripts : MonoBehaviour
         EnumNetworkStatus mEnumNetworkStatu = GetDeviceInformation.GetNetWoker();
         // With no connection, the spinner is hidden and the retry tip is shown. That tip raises
         // "BtnRetryNetwork", which calls this method again.
-        if (mEnumNetworkStatu == EnumNetworkStatus.None || mEnumNetworkStatu == EnumNetworkStatus.NotReachable)
+        if (mEnumNetworkStatu == EnumNetworkStatus.None || mEnumNetworkStatu == EnumNetworkStatus.No)
         {
             CloseLoding();
             UIManager.Instance.OpenUIAnew(EnumUIType.UiTips_InternetUnavailable);

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Mx.IO;
 using Zalravik.Slam;
 
 /// <summary>

@@ -9,8 +9,6 @@ public delegate void CheckResCallback(string error, int count, string size);
 
 public delegate void DelLoadComplete(string error, string abName);
 
-public delegate void LoadModeCallback(string sceneName, GameObject targetModel);
-
 public delegate void UpdateAssetCallBack(string error, int errorCount, bool finish, double volume, double finishVolume);
 
 /// <summary>

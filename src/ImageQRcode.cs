@@ -1,11 +1,9 @@
-using NativeGalleryNamespace;
 using FenraTo.UI;
 using FenraTo.Data;
 using UnityEngine;
 using System.IO;
 using Application = UnityEngine.Application;
 using ZXing;
-using ZalraVikVuforiaWrapper;
 
 /// <summary>
 /// 图片识别二维码

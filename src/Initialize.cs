@@ -1,5 +1,4 @@
 using UnityEngine;
-using FenraTo.Comunication;
 using FenraTo.Data;
 using FenraTo.UI;
 

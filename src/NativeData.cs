@@ -12,8 +12,13 @@ public class NativeData
     /// </summary>
     public const string LIBRARY_NAME = "libVeldaRex";
 
+    /// <summary>
+    /// Generic delegates cannot be marshalled to native code, so the scene callback has its own type.
+    /// </summary>
+    public delegate void SceneIDCallback(string sceneID);
+
     [DllImport(LIBRARY_NAME)]
-    public static extern IntPtr InitNative(Action<string> sceneID, Action returnToAR);
+    public static extern IntPtr InitNative(SceneIDCallback sceneID, Action returnToAR);
 
     /// <summary>
     /// The handle comes from InitNative and is invalid after this call.

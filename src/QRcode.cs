@@ -1,4 +1,3 @@
-using ZalraVikVuforiaWrapper;
 using FenraTo.Audio;
 using FenraTo.Data;
 using FenraTo.UI;

@@ -84,7 +84,7 @@ public class TargetImageUpdate : MonoSingleton<TargetImageUpdate> {
         ChecklocalRes();
 
 
-        serverResPath = "https://ar.resort.example/effect/targetImage" + Encryption.Get();
+        serverResPath = UserModel.SERVER_TARGET_Images_LIST_PATH + Encryption.Get();
         HttpManage.Instance.Get("CheckResoucresUpdate", serverResPath, delegate (string error, float progress, double finishVolume, string key, WWW www) {
             if (!string.IsNullOrEmpty(error))
             {
@@ -150,13 +150,13 @@ public class TargetImageUpdate : MonoSingleton<TargetImageUpdate> {
                     DebugManager.Log("需要更新资源数量：" + updateList.Count + " Size:" + StringUtil.ByteConversion(volume));
 
                 }
-                catch (Exception error)
+                catch (Exception ex)
                 {
                     if (checkResCallback != null)
                     {
-                        checkResCallback(GetType() + "/CheckRes/Json解析错误！" + error, 0, "0KB");
+                        checkResCallback(GetType() + "/CheckRes/Json解析错误！" + ex, 0, "0KB");
                     }
-                    DebugManager.LogError(GetType() + "/CheckRes/Json解析错误！" + error);
+                    DebugManager.LogError(GetType() + "/CheckRes/Json解析错误！" + ex);
                 }
             }
 

@@ -1,12 +1,11 @@
 using Mx;
 using Brinofen.Network;
 using UnityEngine;
-using UnityEngine.Networking;
 
 
 public class Test03 : MonoBehaviour
 {
-    string serverResPath = "https://ar.example/effect/targetImage";
+    string serverResPath = UserModel.SERVER_TARGET_Images_LIST_PATH;
     // Use this for initialization
     void Start()
     {

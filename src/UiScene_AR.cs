@@ -150,18 +150,17 @@ public class UiScene_AR : BaseUI
 
     void Photograph()
     {
-        BaseAudio photoAudio = AudioManager.Instance.CreateForResources(EnumAudioType.Effect, "Audio/Camera");
+        AudioPlay photoAudio = AudioManager.Instance.CreateForResources(EnumAudioType.Effect, "Audio/Camera");
         photoAudio.Play();
         Texture2D image = Screenshot.Shot(screenShotCamera);
 
-        if (screenOrientType == EnumScreenOrientType.Portrait)
+        if (screenOrientType == EnumScreenOrientType.Horizontal)
         {
             UIManager.Instance.OpenUI(EnumUIType.UiPanel_Photo, image, screenOrientType);
         }
         else
         {
-            // When the orientation is not portrait, the same panel type is loaded from a different
-            // prefab path.
+            // For a vertical screen, the same panel type is loaded from a different prefab path.
             string UiPanel_PhotoVertical = "Ui/Panel/UiPanel_PhotoVertical";
             UIManager.Instance.OpenUiCustomPath(EnumUIType.UiPanel_Photo, UiPanel_PhotoVertical, image, screenOrientType);
         }

@@ -55,8 +55,12 @@ public class UserModel : BaseModel
             PlayerPrefs.SetInt(Define.FIRSTTIMEOPENANIMALSCENE, firstTimeOpenAnimalScene);
         }
     }
-    public const string SERVER_TARGET_Images_LIST_PATH = "https://ar.veldarex.com/effect/targetImage";
-    public const string SERVER_MODELS_INFO_LIST_URL = "https://ar.veldarex.com/effect/modelRequest";
+    /// <summary>
+    /// The server's scheme and host come from the VELDAREX_SERVER setting.
+    /// </summary>
+    public static readonly string SERVER = Environment.GetEnvironmentVariable("VELDAREX_SERVER") ?? "https://ar.veldarex.com";
+    public static readonly string SERVER_TARGET_Images_LIST_PATH = SERVER + "/effect/targetImage";
+    public static readonly string SERVER_MODELS_INFO_LIST_URL = SERVER + "/effect/modelRequest";
 
     /// <summary>
     /// 获取唯一号签名

@@ -1,6 +1,5 @@
 using LitJson;
 using Mx.Data;
-using Mx.Music;
 using FenraTo.Audio;
 using FenraTo.Data;
 using FenraTo.UI;

@@ -93,7 +93,6 @@ namespace Zalravik.Slam
         public int width;
         public int height;
         public ZalravikSlamImageFormat format;
-        [MarshalAs(UnmanagedType.LPStr)]
         public IntPtr color;
         public int stride;
     }

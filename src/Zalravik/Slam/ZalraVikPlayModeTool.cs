@@ -36,7 +36,7 @@ namespace Zalravik.Slam
             FileResult res_pos = ZalravikSlamDataXmlConfig.GetMoldelPosition();
             // If either load fails, Start returns early. The model keeps its scene transform, the
             // panels get no initial value and the save button gets no listener.
-            if (res_pos.status != Result.SUCCESS)
+            if (res_pos.status != FILE_STATUS.OK)
             {
                 Debug.LogWarning(res_pos.message);
                 return;
@@ -47,7 +47,7 @@ namespace Zalravik.Slam
 
             // load rotation config.
             FileResult res_rot = ZalravikSlamDataXmlConfig.GetMoldelRotation();
-            if (res_rot.status != Result.SUCCESS)
+            if (res_rot.status != FILE_STATUS.OK)
             {
                 Debug.LogWarning(res_rot.message);
                 return;

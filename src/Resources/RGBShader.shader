@@ -1,0 +1,1 @@
+// Placeholder for RGBShader, the shader that draws the camera video background (nothing is rendered here).
