@@ -263,7 +263,7 @@ public static class Program
 
     static void Show(Transform t, int depth)
     {
-        if (!t.gameObject.activeSelf) return;
+        if (!t.gameObject.activeSelf || (t.gameObject.hideFlags & HideFlags.HideInHierarchy) != 0) return;
         StringBuilder sb = new StringBuilder(new string(' ', depth * 2)).Append(t.name);
         Component[] comps = t.gameObject.GetComponents<Component>().Where(c => !(c is Transform)).ToArray();
         if (comps.Length > 0) sb.Append(" [").Append(string.Join(" ", comps.Select(c => c is Behaviour b && !b.enabled ? c.GetType().Name + "(off)" : c.GetType().Name))).Append(']');

@@ -295,7 +295,7 @@ namespace Brinofen.Util
                     {
                         state = false;
                     }
-                    else if (jsonData[key] == null)
+                    else if (!jsonData.ContainsKey(key) || jsonData[key] == null)
                     {
                         state = false;
                     }
