@@ -51,6 +51,7 @@ public class ZalravikSimple : MonoBehaviour
             {
                 zalravikSlam.InitSlam();
                 zalravikSlam.StartTracking();
+                m_isTracking = true;
                 // From the next OnGUI pass on, the setup toolbars are hidden and the control
                 // buttons are shown.
                 m_initSeleted = true;
