@@ -6,7 +6,7 @@ using Xunit;
 using ZXing;
 using ZXing.QrCode;
 
-/// <summary>QR codes: live camera scanning, gallery pictures, and the decode rules they rest on.</summary>
+/// <summary>QR codes: live camera scanning (and the host's return to it), gallery pictures, and the decode rules they rest on.</summary>
 public class QrCodeTests
 {
     const string Start = "native scene 1\nwait 5\n";
@@ -48,12 +48,13 @@ public class QrCodeTests
         using (Device device = new Device())
         {
             string output = device.Run(Start + "camera " + QrPicture(device, "LIVE-1") + "\n"
-                + string.Concat(System.Linq.Enumerable.Repeat("frames 6\nshow\n", 15)) + "wait 3\nshow\nnative return\nwait 3");
+                + string.Concat(System.Linq.Enumerable.Repeat("frames 6\nshow\n", 15)) + "wait 3\nshow\nnative return\nframes 1\nshow\nwait 3");
             int back = At(output, "DataInteraction returnToAR");
             Assert.True(back > 0, output);
             Assert.Contains("Audio/Scanning [AudioPlay AudioSource]", output);
             Assert.Equal(1, TestKit.Count(output.Substring(0, back), "VeldaRex OnQrCode LIVE-1\n"));
             Assert.DoesNotContain("UiScene_Main [", TestKit.LastScreen(output.Substring(0, back)));
+            Assert.Contains("UiScene_Main [", TestKit.LastScreen(output.Substring(0, output.IndexOf("=== end", back) + 7)));
             Assert.Equal(1, TestKit.Count(output.Substring(back), "VeldaRex OnQrCode LIVE-1\n"));
         }
     }

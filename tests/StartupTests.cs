@@ -151,20 +151,6 @@ public class StartupTests
     }
 
     [Fact]
-    public void NativeReturn_ShowsTheMainScreenAndResumesQrScanning()
-    {
-        using (Device device = new Device())
-        {
-            string qr = TestKit.QrPicture(device, "ticket-1");
-            string output = device.Run("native scene 1\nwait 3\ncamera " + qr + "\nwait 3\nshow\nnative return\nframes 1\nshow\nwait 3");
-            string[] screens = output.Split("=== screen").Skip(1).ToArray();
-            Assert.DoesNotContain("UiScene_Main", screens[0]);
-            Assert.Contains("UiScene_Main", screens[1]);
-            Assert.Equal(2, TestKit.Count(output, "VeldaRex OnQrCode ticket-1"));
-        }
-    }
-
-    [Fact]
     public void UnreachableServer_LogsTheErrorAndStaysOnTheLoadingPanel()
     {
         using (Device device = new Device())

@@ -93,22 +93,4 @@ public static class TestKit
 
     public static void Frames(int n) { for (int i = 0; i < n; i++) EngineHost.Frame(); }
 
-    /// <summary>A PNG of a QR code made with ZXing.Net's writer, in the device's folder.</summary>
-    public static string QrPicture(Device device, string text, int size = 300)
-    {
-        var writer = new ZXing.BarcodeWriterPixelData { Format = ZXing.BarcodeFormat.QR_CODE, Options = new ZXing.Common.EncodingOptions { Width = size, Height = size } };
-        var data = writer.Write(text);
-        Texture2D picture = new Texture2D(data.Width, data.Height);
-        Color32[] pixels = new Color32[data.Width * data.Height];
-        for (int y = 0; y < data.Height; y++)
-            for (int x = 0; x < data.Width; x++)
-            {
-                int s = (y * data.Width + x) * 4;
-                pixels[(data.Height - 1 - y) * data.Width + x] = new Color32(data.Pixels[s + 2], data.Pixels[s + 1], data.Pixels[s], 255);
-            }
-        picture.SetPixels32(pixels);
-        string file = Path.Combine(device.Root, text + ".png");
-        File.WriteAllBytes(file, picture.EncodeToPNG());
-        return file;
-    }
 }
