@@ -361,16 +361,16 @@ namespace FenraTo.Audio
         #region 私有
         private void OpenOrCloseBackgroundAudio(bool isOpen, float volume)
         {
-            // The flag is persisted before the loop, so it is saved even when no source is
-            // registered.
+            // The flag and the volume are persisted before the loop, so they are saved even when no
+            // source is registered.
             BackgroundAudio = isOpen;
+            BackgroundAudioVolume = volume;
             // Keys are copied so entries can be removed inside the loop. A destroyed AudioSource
             // compares equal to null, so sources destroyed elsewhere are dropped here.
             foreach (string key in new List<string>(backgroundAudioDic.Keys))
             {
                 if (backgroundAudioDic[key] != null)
                 {
-                    BackgroundAudioVolume = volume;
                     backgroundAudioDic[key].mute = !isOpen;
                     backgroundAudioDic[key].volume = BackgroundAudioVolume;
                 }
@@ -385,11 +385,11 @@ namespace FenraTo.Audio
         {
             // Follows the same steps as OpenOrCloseBackgroundAudio, for effect sources.
             EffectAudio = isOpen;
+            EffectAudioVolume = volume;
             foreach (string key in new List<string>(effectAudioDic.Keys))
             {
                 if (effectAudioDic[key] != null)
                 {
-                    EffectAudioVolume = volume;
                     effectAudioDic[key].mute = !isOpen;
                     effectAudioDic[key].volume = EffectAudioVolume;
                 }
