@@ -273,6 +273,7 @@ public static class Program
             if (c is Graphic g && g.color.a < 1f) sb.Append(" alpha=").Append(g.color.a.ToString("0.##", CultureInfo.InvariantCulture));
             if (c is Slider s) sb.Append(" value=").Append(s.value.ToString(CultureInfo.InvariantCulture));
             if (c is InputField f) sb.Append(" input=\"").Append(f.text).Append('"');
+            if (c is Camera cam) foreach (string src in cam.GetCommandBuffers(UnityEngine.Rendering.CameraEvent.BeforeForwardOpaque).SelectMany(b => b.BlitSources)) sb.Append(" background=\"").Append(src).Append('"');
             if (c is Animator an) foreach (var p in an.parameters) sb.Append(' ').Append(p.Key).Append('=').Append(p.Value);
         }
         if (depth > 0 && t.localScale != Vector3.one) sb.Append(" scale=").Append(t.localScale.ToString("F2"));

@@ -594,7 +594,9 @@ namespace UnityEngine.Rendering
         readonly List<string> commands = new List<string>();
         public string name { get; set; }
         public int sizeInBytes { get { return commands.Count; } }
-        public void Blit(Texture source, RenderTargetIdentifier dest, Material mat) { commands.Add("Blit"); }
+        /// <summary>For the host's screen: what each recorded Blit draws (a camera device's name for a webcam feed).</summary>
+        internal IEnumerable<string> BlitSources { get { return commands.Select(c => c.Substring("Blit ".Length)); } }
+        public void Blit(Texture source, RenderTargetIdentifier dest, Material mat) { commands.Add("Blit " + (source is WebCamTexture w ? w.deviceName : source?.name)); }
         public void Clear() { commands.Clear(); }
         public void Release() { commands.Clear(); }
     }
