@@ -141,12 +141,6 @@ namespace UnityEngine
                     SetPixel(destX + x, destY + y, c);
                 }
         }
-
-        internal static Texture2D FromFile(string file)
-        {
-            Texture2D t = new Texture2D(2, 2) { name = Path.GetFileNameWithoutExtension(file) };
-            return t.LoadImage(File.ReadAllBytes(file)) ? t : null;
-        }
     }
 
     public class RenderTexture : Texture
@@ -370,12 +364,6 @@ namespace UnityEngine
             Vector3 ndc = projectionMatrix.MultiplyPoint(cam);
             Rect pr = pixelRect;
             return new Vector3(pr.x + (ndc.x + 1f) / 2f * pr.width, pr.y + (ndc.y + 1f) / 2f * pr.height, -cam.z);
-        }
-        public Vector3 WorldToViewportPoint(Vector3 position)
-        {
-            Vector3 s = WorldToScreenPoint(position);
-            Rect pr = pixelRect;
-            return new Vector3((s.x - pr.x) / pr.width, (s.y - pr.y) / pr.height, s.z);
         }
 
         public void Render()

@@ -15,26 +15,14 @@ namespace UnityEngine
     public class WWWForm
     {
         internal readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
-        internal readonly List<Tuple<string, byte[], string, string>> files = new List<Tuple<string, byte[], string, string>>();
         public Dictionary<string, string> headers { get; } = new Dictionary<string, string>();
         public void AddField(string fieldName, string value) { fields.Add(new KeyValuePair<string, string>(fieldName, value)); }
         public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
-        public void AddBinaryData(string fieldName, byte[] contents, string fileName = null, string mimeType = null)
-        {
-            files.Add(Tuple.Create(fieldName, contents, fileName ?? fieldName + ".dat", mimeType ?? "application/octet-stream"));
-        }
-        internal HttpContent Content()
-        {
-            if (files.Count == 0) return new FormUrlEncodedContent(fields);
-            MultipartFormDataContent m = new MultipartFormDataContent();
-            foreach (var f in fields) m.Add(new StringContent(f.Value), f.Key);
-            foreach (var f in files) m.Add(new ByteArrayContent(f.Item2), f.Item1, f.Item3);
-            return m;
-        }
+        internal HttpContent Content() { return new FormUrlEncodedContent(fields); }
     }
 
     /// <summary>A download finishing on a background task; a coroutine yielding it resumes when it is done.</summary>
-    public class WWW : IDisposable, System.Collections.IEnumerator
+    public class WWW : IDisposable
     {
         static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
         readonly Task task;
@@ -109,9 +97,6 @@ namespace UnityEngine
             }
         }
         public void Dispose() { }
-        object System.Collections.IEnumerator.Current { get { return null; } }
-        bool System.Collections.IEnumerator.MoveNext() { return !done; }
-        void System.Collections.IEnumerator.Reset() { }
     }
 
     /// <summary>Public fields in declaration order, compact.</summary>
@@ -146,12 +131,6 @@ namespace UnityEngine
         {
             if (string.IsNullOrEmpty(json)) return null;
             return JsonSerializer.Deserialize(json, type, options);
-        }
-        public static void FromJsonOverwrite(string json, object objectToOverwrite)
-        {
-            object source = FromJson(json, objectToOverwrite.GetType());
-            foreach (FieldInfo f in objectToOverwrite.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
-                f.SetValue(objectToOverwrite, f.GetValue(source));
         }
     }
 }

@@ -191,7 +191,6 @@ namespace UnityEngine.UI
             AddQuad(vh, r.xMin, r.yMin, r.xMax, r.yMax);
         }
 
-        public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { color = new Color(color.r, color.g, color.b, alpha); }
     }
 
     public abstract class MaskableGraphic : Graphic { }
@@ -264,7 +263,6 @@ namespace UnityEngine.UI
             m_Value = v;
             m_OnValueChanged.Invoke(v);
         }
-        public void SetValueWithoutNotify(float input) { m_Value = Mathf.Clamp(input, m_MinValue, m_MaxValue); }
     }
 
     public class InputField : Selectable

@@ -269,7 +269,7 @@ namespace UnityEngine
                 if (!more) { if (r.stack.Count > 0) r.stack.Pop(); continue; }
                 object current = top.Current;
                 if (current is WaitForSeconds ws) r.until = time + ws.seconds - 1e-6;
-                else if (current is IEnumerator nested && !(current is WWW)) { r.stack.Push(nested); continue; }
+                else if (current is IEnumerator nested) { r.stack.Push(nested); continue; }
                 else if (current is WWW || current is AsyncOperation || current is Coroutine) r.waiting = current;
                 return;
             }
@@ -302,10 +302,6 @@ namespace UnityEngine
         internal static void CancelInvoke(MonoBehaviour owner, string method)
         {
             invokes.RemoveAll(i => i.owner == owner && (method == null || i.method == method));
-        }
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            return invokes.Any(i => i.owner == owner && i.method == method);
         }
 
         // ---- the frame ----

@@ -100,7 +100,6 @@ namespace UnityEngine
             return new AssetBundleCreateRequest { assetBundle = LoadFromFile(path), done = true, progress = 1f };
         }
 
-        public string[] GetAllAssetNames() { return entries.Keys.ToArray(); }
         public Object LoadAsset(string name) { return LoadAsset(name, typeof(Object)); }
         public T LoadAsset<T>(string name) where T : Object { return LoadAsset(name, typeof(T)) as T; }
         public Object LoadAsset(string name, Type type)
