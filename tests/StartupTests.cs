@@ -60,6 +60,22 @@ public class StartupTests
     }
 
     [Fact]
+    public void MainScreen_LightPostsTheToggledTorchState()
+    {
+        TestKit.FreshEngine();
+        UIManager.Instance.CloseUIAll();
+        UIManager.Instance.OpenUI(EnumUIType.UiScene_Main, "QrCode");
+        TestKit.Frames(1);
+        List<object> torch = new List<object>();
+        ModelMgr.Instance.GetModel<UserModel>().valueUpdateEvent += (sender, e) => { if (e.key == "ToggleTorch") torch.Add(e.newValue); };
+        UnityEngine.UI.Button light = Object.FindObjectsOfType<UnityEngine.UI.Button>().Single(b => b.name == "BtnLight");
+        light.onClick.Invoke();
+        light.onClick.Invoke();
+        Assert.Equal(new object[] { true, false }, torch);
+        UIManager.Instance.CloseUIAll();
+    }
+
+    [Fact]
     public void NoNetwork_ShowsTheTipThenRetryOrClose()
     {
         using (Device device = new Device())
