@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.IO;
 using Brinofen.Common;
 using Brinofen.Network;
@@ -41,27 +40,28 @@ public class ModelsUpdate : MonoSingleton<ModelsUpdate>
                 updateModelsCallBack?.Invoke(null, info.Name, true, 0, 0);
                 return;
             }
-            StartCoroutine(DownloadModel(info, modelPath, updateModelsCallBack));
+            DownloadModel(info, modelPath, updateModelsCallBack);
         });
     }
 
-    private IEnumerator DownloadModel(LocalModelsInfoJson info, string modelPath, UpdateModelsCallBack updateModelsCallBack)
+    private void DownloadModel(LocalModelsInfoJson info, string modelPath, UpdateModelsCallBack updateModelsCallBack)
     {
         double volume;
         double.TryParse(info.Size, out volume);
         DebugManager.Log(GetType() + "/DownloadModel/下载模型：" + info.Name + " url:" + info.Url);
-        WWW www = new WWW(info.Url);
-        yield return www;
-        if (!string.IsNullOrEmpty(www.error))
+        HttpManage.Instance.Get("ModelDownload", info.Url, delegate (string error, float progress, double finishVolume, string key, WWW www)
         {
-            Report(updateModelsCallBack, GetType() + "/DownloadModel/下载模型失败！error:" + www.error, info.Name, volume, 0);
-            yield break;
-        }
+            if (!string.IsNullOrEmpty(error))
+            {
+                Report(updateModelsCallBack, GetType() + "/DownloadModel/下载模型失败！error:" + error, info.Name, volume, 0);
+                return;
+            }
 
-        Directory.CreateDirectory(Path.GetDirectoryName(modelPath));
-        File.WriteAllBytes(modelPath, www.bytes);
-        LocalModelsConfig.Instance.Modify(info);
-        updateModelsCallBack?.Invoke(null, info.Name, true, volume, www.bytes.Length);
+            Directory.CreateDirectory(Path.GetDirectoryName(modelPath));
+            File.WriteAllBytes(modelPath, www.bytes);
+            LocalModelsConfig.Instance.Modify(info);
+            updateModelsCallBack?.Invoke(null, info.Name, true, volume, finishVolume);
+        });
     }
 
     private void Report(UpdateModelsCallBack updateModelsCallBack, string error, string modelName, double volume, double finishVolume)
