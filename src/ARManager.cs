@@ -94,6 +94,7 @@ public class ARManager : MonoBehaviour
             {
                 Singleton<UIManager>.Instance.OpenUiCustomPath(EnumUIType.UiScene_AR, uiPath, EnumScreenOrientType.Vertical);
             }
+            mUserModel.UpdateValue("ShowModelInfo", mUserModel.TargetId);
         }
         else
         {

@@ -231,23 +231,18 @@ public class ArTests
     }
 
     [Fact]
-    public void Job6_GyroControllerFollowsAttitudeOnlyWhileEnabled()
+    public void Job6_RedEnvelopeCameraFollowsTheGyroUntilClosed_AnimalKeepsItOff()
     {
-        TestKit.FreshEngine();
-        GyroController gyro = new GameObject("ModelCamera").AddComponent<GyroController>();
-        EngineHost.GyroAttitude = new Quaternion(0.1f, 0.2f, 0.3f, 0.927f);
-        EngineHost.Frame();
-        Assert.True(Input.gyro.enabled);
-        Quaternion followed = gyro.transform.localRotation;
-        Assert.Equal(new[] { 0.1f, 0.2f, -0.3f, -0.927f }, new[] { followed.x, followed.y, followed.z, followed.w });
-
-        gyro.enabled = false;
-        EngineHost.GyroAttitude = Quaternion.identity;
-        TestKit.Frames(2);
-        Assert.Equal(followed, gyro.transform.localRotation);
-        gyro.enabled = true;
-        EngineHost.Frame();
-        Assert.Equal(new Quaternion(0, 0, 0, -1), gyro.transform.localRotation);
+        using (Device device = new Device())
+        {
+            string output = device.Run(Scan(device, "20001") + "gyro 0 0.7071068 0 0.7071068\nframes 2\nshow\n"
+                + "tap BtnClose\nwait 1\nshow\ncamera " + device.Target("10001") + "\nwait 3\ngyro 0.1 0.2 0.3 0.927\nframes 2\nshow");
+            string[] screens = output.Split("=== screen").Skip(1).ToArray();
+            Assert.Contains("ModelCamera [Camera GyroController ClickModelManager] scale=(0.00, 0.00, 0.00) rotation=(0.0, 270.0, 0.0)\n", screens[0]);
+            Assert.Contains("ModelCamera [Camera GyroController(off) ClickModelManager] scale=(0.00, 0.00, 0.00)\n", screens[1]);
+            Assert.Contains("10001 [Animator PlayerStateManager]", screens[2]);
+            Assert.Contains("ModelCamera [Camera GyroController(off) ClickModelManager] scale=(0.00, 0.00, 0.00)\n", screens[2]);
+        }
     }
 
     [Fact]

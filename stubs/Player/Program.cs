@@ -1,7 +1,7 @@
 // Stand-in for the host's part of the app: the Unity player. It builds scenes by name (the scene table does what
 // the Unity scenes would), runs frames and feeds the device input typed on stdin, one command per line:
 //   frames N | wait SECONDS | tap NAME | key KEYCODE | click X Y | click NAME | drag DX DY | pinch D | swipe NAME DX
-//   set NAME VALUE | gui LABEL | camera FILE|none | pick FILE|none | network on|off | permission on|off
+//   set NAME VALUE | gui LABEL | camera FILE|none | pick FILE|none | network on|off | permission on|off | gyro X Y Z W
 //   native scene ID | native return | show | quit
 using System;
 using System.Globalization;
@@ -134,6 +134,7 @@ public static class Program
             case "pick": NativeGallery.NextPickedImage = arg == "none" ? null : Path.GetFullPath(arg); break;
             case "network": EngineHost.NetworkOn = arg == "on"; break;
             case "permission": EngineHost.PermissionOn = arg == "on"; break;
+            case "gyro": EngineHost.GyroAttitude = new Quaternion(F(a[0]), F(a[1]), F(a[2]), F(a[3])); break;
             case "native":
                 if (a[0] == "scene") DataInteraction.SetSceneID(a.Length > 1 ? a[1] : "");
                 else if (a[0] == "return") DataInteraction.returnToAR();
@@ -277,6 +278,7 @@ public static class Program
             if (c is Animator an) foreach (var p in an.parameters) sb.Append(' ').Append(p.Key).Append('=').Append(p.Value);
         }
         if (depth > 0 && t.localScale != Vector3.one) sb.Append(" scale=").Append(t.localScale.ToString("F2"));
+        if (Quaternion.Angle(t.localRotation, Quaternion.identity) > 0f) sb.Append(" rotation=").Append(t.localEulerAngles.ToString("F1"));
         Console.WriteLine(sb.ToString());
         foreach (Transform c in t) Show(c, depth + 1);
     }
