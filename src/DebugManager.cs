@@ -11,14 +11,13 @@ public static class DebugManager
 
 
     /// <summary>
-    /// message is passed as a format string, so literal braces must be doubled as {{ }}. All output
-    /// stops when enableLog is false.
+    /// message is logged as it is. All output stops when enableLog is false.
     /// </summary>
     public static void Log(string message, bool isUpload = false)
     {
         if (enableLog)
         {
-            Debug.LogFormat(message);
+            Debug.Log(message);
         }
     }
     /// <summary>
@@ -35,7 +34,7 @@ public static class DebugManager
     {
         if (enableLog)
         {
-            Debug.LogErrorFormat(message);
+            Debug.LogError(message);
         }
     }
     public static void LogError(string format, params object[] args)
@@ -49,7 +48,7 @@ public static class DebugManager
     {
         if (enableLog)
         {
-            Debug.LogWarningFormat(message);
+            Debug.LogWarning(message);
         }
     }
     public static void LogWarning(string format, params object[] args)

@@ -11,6 +11,7 @@ public class QrCodeTests
 {
     const string Start = "native scene 1\nwait 5\n";
     const string Failed = "text=\"图片解码失败！\"";
+    const string Json = "{\"ticket\":42}";
 
     /// <summary>A texture of w x h pixels in the background colour with a size x size QR code of text at (x, y) from the top left.</summary>
     static Texture2D QrTexture(string text, int w, int h, int x, int y, int size, Color32 ink, Color32 paper, int noise = 0)
@@ -47,15 +48,15 @@ public class QrCodeTests
     {
         using (Device device = new Device())
         {
-            string output = device.Run(Start + "camera " + QrPicture(device, "LIVE-1") + "\n"
+            string output = device.Run(Start + "camera " + QrPicture(device, Json) + "\n"
                 + string.Concat(System.Linq.Enumerable.Repeat("frames 6\nshow\n", 15)) + "wait 3\nshow\nnative return\nframes 1\nshow\nwait 3");
             int back = At(output, "DataInteraction returnToAR");
             Assert.True(back > 0, output);
             Assert.Contains("Audio/Scanning [AudioPlay AudioSource]", output);
-            Assert.Equal(1, TestKit.Count(output.Substring(0, back), "VeldaRex OnQrCode LIVE-1\n"));
+            Assert.Equal(1, TestKit.Count(output.Substring(0, back), "VeldaRex OnQrCode " + Json + "\n"));
             Assert.DoesNotContain("UiScene_Main [", TestKit.LastScreen(output.Substring(0, back)));
             Assert.Contains("UiScene_Main [", TestKit.LastScreen(output.Substring(0, output.IndexOf("=== end", back) + 7)));
-            Assert.Equal(1, TestKit.Count(output.Substring(back), "VeldaRex OnQrCode LIVE-1\n"));
+            Assert.Equal(1, TestKit.Count(output.Substring(back), "VeldaRex OnQrCode " + Json + "\n"));
         }
     }
 
@@ -78,16 +79,16 @@ public class QrCodeTests
     {
         using (Device device = new Device())
         {
-            string big = QrPicture(device, "GALLERY-3", 1000, 40);
+            string big = QrPicture(device, Json, 1000, 40);
             Assert.True(new FileInfo(big).Length > 512 * 1024);
             string output = device.Run(Start + "pick " + big + "\ntap BtnSelectPhoto\ncamera " + QrPicture(device, "LIVE-3")
                 + "\nwait 3\nshow\ntap BtnClose\nshow\nwait 3");
             string[] screens = output.Split("=== screen");
             Assert.Equal(3, screens.Length);
-            Assert.Contains("Info [Text] text=\"GALLERY-3\"", screens[1]);
+            Assert.Contains("Info [Text] text=\"" + Json + "\"", screens[1]);
             Assert.DoesNotContain("UiScene_Main [", screens[1]);
             Assert.DoesNotContain("PanelMask", screens[1]);
-            Assert.Equal(1, TestKit.Count(output, "VeldaRex OnQrCode GALLERY-3\n"));
+            Assert.Equal(1, TestKit.Count(output, "VeldaRex OnQrCode " + Json + "\n"));
             Assert.DoesNotContain("VeldaRex OnQrCode LIVE-3", screens[1]);
             Assert.Contains("UiScene_Main [", screens[2]);
             Assert.DoesNotContain("UiPanel_QrCodeResults", screens[2]);
