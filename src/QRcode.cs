@@ -140,6 +140,14 @@ public class QRcode : MonoBehaviour
     /// </summary>
     private void ToggleTorch(bool isOpen)
     {
+        if (Application.platform != RuntimePlatform.Android)
+        {
+            return;
+        }
+        // 通过 Android 的 CameraManager 切换后置摄像头（第一个摄像头）的闪光灯
+        var jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+        var cameraManager = jc.GetStatic<AndroidJavaObject>("currentActivity").Call<AndroidJavaObject>("getSystemService", "camera");
+        cameraManager.Call("setTorchMode", cameraManager.Call<string[]>("getCameraIdList")[0], isOpen);
     }
 
     /// <summary>

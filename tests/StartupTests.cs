@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using FenraTo.Data;
 using FenraTo.UI;
 using UnityEngine;
 using Xunit;
@@ -60,19 +59,13 @@ public class StartupTests
     }
 
     [Fact]
-    public void MainScreen_LightPostsTheToggledTorchState()
+    public void MainScreen_LightSwitchesTheBackCameraTorchOnThenOff()
     {
-        TestKit.FreshEngine();
-        UIManager.Instance.CloseUIAll();
-        UIManager.Instance.OpenUI(EnumUIType.UiScene_Main, "QrCode");
-        TestKit.Frames(1);
-        List<object> torch = new List<object>();
-        ModelMgr.Instance.GetModel<UserModel>().valueUpdateEvent += (sender, e) => { if (e.key == "ToggleTorch") torch.Add(e.newValue); };
-        UnityEngine.UI.Button light = Object.FindObjectsOfType<UnityEngine.UI.Button>().Single(b => b.name == "BtnLight");
-        light.onClick.Invoke();
-        light.onClick.Invoke();
-        Assert.Equal(new object[] { true, false }, torch);
-        UIManager.Instance.CloseUIAll();
+        using (Device device = new Device())
+        {
+            string[] screens = device.Run("native scene 1\nwait 3\nshow\ntap BtnLight\nshow\ntap BtnLight\nshow").Split("=== screen").Skip(1).ToArray();
+            Assert.Equal(new[] { "off", "on", "off" }, screens.Select(s => s.Split('\n')[0].Split(", torch ")[1]));
+        }
     }
 
     [Fact]

@@ -256,7 +256,8 @@ public static class Program
     /// <summary>The "screen": the active hierarchy with components, texts, values and states.</summary>
     static void Show()
     {
-        Console.WriteLine("=== screen " + Screen.width + "x" + Screen.height + " " + Screen.orientation + ", scene " + EngineHost.ActiveScene + ", frame " + Time.frameCount);
+        Console.WriteLine("=== screen " + Screen.width + "x" + Screen.height + " " + Screen.orientation + ", scene " + EngineHost.ActiveScene + ", frame " + Time.frameCount
+            + ", torch " + (EngineHost.Torches["0"] ? "on" : "off"));
         foreach (GameObject root in EngineHost.RootObjects()) Show(root.transform, 0);
         foreach (string label in EngineHost.GuiLabels) Console.WriteLine("gui \"" + label + "\"");
         Console.WriteLine("=== end");

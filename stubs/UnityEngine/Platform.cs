@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine: the device side - Application (Android), Screen, Input, PlayerPrefs, SystemInfo,
-// Android Java bridge (a device at rest) and IMGUI (answered by the host's "gui" command).
+// Android Java bridge (a device at rest, but for the camera service's torches) and IMGUI (answered by the host's "gui" command).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -196,10 +196,13 @@ namespace UnityEngine
         public static bool supportsGyroscope { get { return true; } }
     }
 
-    /// <summary>Java bridge of a device at rest: calls return default values, arrays of zeros.</summary>
+    /// <summary>Java bridge of a device at rest: calls return default values, arrays of zeros; except the camera service
+    /// (getSystemService("camera")), which lists the device's cameras and switches their torches (EngineHost.Torches).</summary>
     public class AndroidJavaObject : IDisposable
     {
-        public AndroidJavaObject(string className, params object[] args) { }
+        const string CameraManager = "android.hardware.camera2.CameraManager";
+        readonly string className;
+        public AndroidJavaObject(string className, params object[] args) { this.className = className; }
         static T Default<T>()
         {
             if (typeof(T).IsArray) return (T)(object)Array.CreateInstance(typeof(T).GetElementType(), 16);
@@ -207,8 +210,16 @@ namespace UnityEngine
             if (typeof(T) == typeof(string)) return (T)(object)"";
             return default(T);
         }
-        public T Call<T>(string methodName, params object[] args) { return Default<T>(); }
-        public void Call(string methodName, params object[] args) { }
+        public T Call<T>(string methodName, params object[] args)
+        {
+            if (methodName == "getSystemService" && "camera".Equals(args[0])) return (T)(object)new AndroidJavaObject(CameraManager);
+            if (className == CameraManager && methodName == "getCameraIdList") return (T)(object)EngineHost.Torches.Keys.ToArray();
+            return Default<T>();
+        }
+        public void Call(string methodName, params object[] args)
+        {
+            if (className == CameraManager && methodName == "setTorchMode") EngineHost.Torches[(string)args[0]] = (bool)args[1];
+        }
         public T Get<T>(string fieldName) { return Default<T>(); }
         public T GetStatic<T>(string fieldName) { return Default<T>(); }
         public T CallStatic<T>(string methodName, params object[] args) { return Default<T>(); }

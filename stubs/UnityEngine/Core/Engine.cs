@@ -28,6 +28,8 @@ namespace UnityEngine
         public static float MouseX, MouseY, ScrollWheel;
         public static readonly List<Touch> Touches = new List<Touch>();
         public static Quaternion GyroAttitude = Quaternion.identity;
+        /// <summary>The device's cameras by Android camera id (0 back, 1 front) and whether each one's torch is on.</summary>
+        public static readonly SortedDictionary<string, bool> Torches = new SortedDictionary<string, bool> { { "0", false }, { "1", false } };
         /// <summary>Real seconds a frame waits at most for a download a coroutine is waiting on.</summary>
         public static double DownloadWaitSeconds = 30;
 
