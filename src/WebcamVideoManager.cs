@@ -49,6 +49,12 @@ public class WebcamVideoManager : IDisposable
         // Asks for 30 fps. The device may deliver another size, which GetDisplayTransform picks
         // up.
         this.texture = WebcamVideoHelper.GetWebcamTexture(webcamIndex, width, height, 30);
+        // A device without a camera at that index keeps to its first camera.
+        if (this.texture == null)
+        {
+            this.camIndex = 0;
+            this.texture = WebcamVideoHelper.GetWebcamTexture(0, width, height, 30);
+        }
 
         this.slamARVideo = SlamARVideo.Init(this.texture, attachCamera, new AffineTransformDelegate(GetDisplayTransform));
     }

@@ -3,7 +3,9 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Globalization;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Threading.Tasks;
 using Brinofen.Network;
 using DG.Tweening;
@@ -24,11 +26,7 @@ public class SlamDemoTests
     /// <summary>In-process: the player's SlamDemo scene, with the camera in front of the demo picture.</summary>
     static ZalraVikSlamEngine SlamDemo()
     {
-        TestKit.FreshEngine();
-        MethodInfo build = typeof(Program).GetMethod("BuildScene", BindingFlags.Static | BindingFlags.NonPublic);
-        EngineHost.SceneBuilder = name => (bool)build.Invoke(null, new object[] { name });
-        EngineHost.LoadScene("SlamDemo");
-        TestKit.Frames(2);
+        TestKit.Scene("SlamDemo");
         Texture2D picture = new Texture2D(2, 2);
         picture.LoadImage(File.ReadAllBytes(DemoPicture));
         EngineHost.CameraPicture = picture;
@@ -95,6 +93,45 @@ public class SlamDemoTests
         AssertNear(2f, seen.z);
         Assert.True(Math.Abs(seen.x - Screen.width / 2) < 30 && Math.Abs(seen.y - Screen.height / 2) < 30, seen.ToString());
         Assert.Equal(10f, camera.depth);
+        // the portrait screen shows the 640x480 image cropped left and right: a square stays square
+        AssertNear(1f, camera.projectionMatrix[0, 0] * Screen.width / (camera.projectionMatrix[1, 1] * Screen.height));
+    }
+
+    [Fact]
+    public void CameraBackground_CropsThePictureAboutItsCentre()
+    {
+        TestKit.FreshEngine();
+        WebCamTexture texture = new WebCamTexture(640, 480);
+        texture.Play();
+        foreach (Vector2 viewport in new[] { new Vector2(1080, 1920), new Vector2(1920, 900) })   // x cropped, y cropped
+        {
+            Matrix4x4 m = Studio.AffineTransformHelper.TextureAffineTransform(0, texture, viewport);
+            Vector4 centre = new Vector4(0.5f, 0.5f, 1, 0);
+            AssertNear(0.5f, Vector4.Dot(m.GetColumn(0), centre));
+            AssertNear(0.5f, Vector4.Dot(m.GetColumn(1), centre));
+        }
+    }
+
+    [Fact]
+    public void InitSlam_DoesNotWaitForThePermissionPromptAndTheCameraStartsOnceGranted()
+    {
+        ZalraVikSlamEngine slam = SlamDemo();
+        EngineHost.PermissionOn = false;
+        Gui("RECOG_2D");
+        Assert.True(Task.Run(() => Gui("InitSlam")).Wait(10000), "InitSlam blocked the frames");
+        EngineHost.PermissionOn = true;
+        TestKit.Frames(3);
+        AssertNear(1f, GameObject.Find(ZalraVikSlamEngine.CAMERA_NAME_SINGLE).transform.position.magnitude);
+    }
+
+    [Fact]
+    public void IosBinding_MarshalsTheTrackerCallsItDeclares()
+    {
+        NativeLibrary.SetDllImportResolver(typeof(NativePluginIM).Assembly, (name, assembly, path) =>
+            name == "__Internal" ? NativeLibrary.Load(Path.Combine(AppContext.BaseDirectory, "libHiARSLAM.so")) : IntPtr.Zero);
+        ZalravikSlamVersion version;
+        Assert.Equal(0, NativePluginIM.zalravikSlamGetVersion(out version));
+        Assert.Equal(1u, version.major);
     }
 
     [Fact]
@@ -132,6 +169,20 @@ public class SlamDemoTests
         object[] args = { file, null };
         Assert.True((bool)read.Invoke(null, args));
         Assert.Equal(Enumerable.Range(1, 15).Select(i => (float)i).Append(16.5f), (float[])args[1]);
+
+        // a device whose locale writes decimals with a comma reads the file's dots all the same
+        CultureInfo device = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+        (device.NumberFormat.NumberDecimalSeparator, device.NumberFormat.NumberGroupSeparator) = (",", ".");
+        CultureInfo before = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = device;
+        try
+        {
+            args = new object[] { file, null };
+            Assert.True((bool)read.Invoke(null, args));
+            Assert.Equal(16.5f, ((float[])args[1])[15]);
+        }
+        finally { CultureInfo.CurrentCulture = before; }
+
         args = new object[] { file + ".none", null };
         Assert.False((bool)read.Invoke(null, args));
         Assert.Null(args[1]);

@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using ResourceServerStandIn;
 using UnityEngine;
 using Xunit;
@@ -93,4 +94,27 @@ public static class TestKit
 
     public static void Frames(int n) { for (int i = 0; i < n; i++) EngineHost.Frame(); }
 
+    /// <summary>In-process: a fresh engine with the player's scene table, and the named scene built and started.</summary>
+    public static void Scene(string name)
+    {
+        FreshEngine();
+        MethodInfo build = typeof(Program).GetMethod("BuildScene", BindingFlags.Static | BindingFlags.NonPublic);
+        EngineHost.SceneBuilder = scene => (bool)build.Invoke(null, new object[] { scene });
+        EngineHost.LoadScene(name);
+        Frames(2);
+    }
+
+    /// <summary>Runs frames (2 ms apart, as the player does) until done holds, at most 20 s.</summary>
+    public static void FramesUntil(Func<bool> done)
+    {
+        for (int i = 0; i < 10000 && !done(); i++) { EngineHost.Frame(); System.Threading.Thread.Sleep(2); }
+        Assert.True(done(), "timed out");
+    }
+
+    /// <summary>The in-process app's server: UserModel reads VELDAREX_SERVER once, so it is set before any test runs.</summary>
+    [System.Runtime.CompilerServices.ModuleInitializer]
+    internal static void StartServer()
+    {
+        Environment.SetEnvironmentVariable("VELDAREX_SERVER", new ResourceServer(SampleData).BaseUrl);
+    }
 }

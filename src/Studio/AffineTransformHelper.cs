@@ -86,19 +86,19 @@ namespace Studio
             
             AffineTransformVector v = affineTransformOption[angle];
             // Example: viewport ratio 2.0 and texture ratio 1.5 give ratio 1.333. The y column is
-            // divided by it and shifted by (1.333-1)/2 = 0.167, which crops y about the centre.
+            // divided by it and shifted by (1-1/1.333)/2 = 0.125, which crops y about the centre.
             float ratio = viewportRatio / textureRatio;
             if (viewportRatio > textureRatio)
             {
                 v.yColumn /= ratio;
-                v.yColumn += Vector3.forward * (ratio - 1.0f) / 2;
+                v.yColumn += Vector3.forward * (1.0f - 1.0f / ratio) / 2;
             }
             else
             {
                 // Here ratio is at most 1, so x is cropped instead. With ratio 0.75, x is scaled
-                // by 0.75 and shifted by (1.333-1)/2 = 0.167.
+                // by 0.75 and shifted by (1-0.75)/2 = 0.125.
                 v.xColumn *= ratio;
-                v.xColumn += Vector3.forward * (1.0f / ratio - 1.0f) / 2;
+                v.xColumn += Vector3.forward * (1.0f - ratio) / 2;
             }
 
             // Platforms not listed here get the identity matrix.

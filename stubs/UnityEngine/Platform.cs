@@ -49,7 +49,13 @@ namespace UnityEngine
             get { return EngineHost.NetworkOn ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable; }
         }
         public static bool HasUserAuthorization(UserAuthorization mode) { return EngineHost.PermissionOn; }
-        public static AsyncOperation RequestUserAuthorization(UserAuthorization mode) { return AsyncOperation.Done(); }
+        /// <summary>The prompt is answered between frames, as the device's dialog is: the request is done at the next frame.</summary>
+        public static AsyncOperation RequestUserAuthorization(UserAuthorization mode)
+        {
+            AsyncOperation op = new AsyncOperation();
+            Engine.prompts.Add(op);
+            return op;
+        }
         public static void Quit() { Engine.quitRequested = true; }
         public static void OpenURL(string url) { Debug.Log("OpenURL " + url); }
         public static int targetFrameRate { get; set; } = 30;

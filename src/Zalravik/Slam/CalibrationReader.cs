@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.IO;
 using System.Text;
+using System.Globalization;
 namespace  Zalravik.Slam
 {
     public class CalibrationReader
@@ -86,9 +87,10 @@ namespace  Zalravik.Slam
                 string[] tSplited = tSplitValue[i].Trim().Split(' ');
                 for (int j = 0; j < tSplited.Length; j++)
                 {
-                    // Values are placed row-major using the row count as the stride, so with 4
-                    // rows of 4 numbers the value in row 2, column 3 lands at 2*4+3 = 11.
-                    tProj[i * tSplitValue.Length + j] = float.Parse(tSplited[j]);
+                    // Values are placed row-major using the row's value count as the stride, so
+                    // with 4 rows of 4 numbers the value in row 2, column 3 lands at 2*4+3 = 11.
+                    // The file writes decimals with a dot, whatever the device's locale.
+                    tProj[i * tSplited.Length + j] = float.Parse(tSplited[j], CultureInfo.InvariantCulture);
                 }
             }
             pArry = tProj;

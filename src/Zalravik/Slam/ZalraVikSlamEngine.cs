@@ -329,16 +329,9 @@ namespace Zalravik.Slam
                 }
 
                 //Request camera authorization
+                // The answer is not waited for here: a wait on the main thread blocks the frames the
+                // prompt needs. Update starts the stopped camera again once access is granted.
                 AsyncOperation op = Application.RequestUserAuthorization(UserAuthorization.WebCam);
-                // Spins on the main thread until the authorization request completes or access is
-                // already granted; no frame runs in between.
-                while (!op.isDone)
-                {
-                    if (Application.HasUserAuthorization(UserAuthorization.WebCam))
-                    {
-                        break;
-                    }
-                }
 
                 // Init webcam image
                 WebCamDevice[] devices = WebCamTexture.devices;
@@ -354,10 +347,13 @@ namespace Zalravik.Slam
 
                 // 创建slam引擎
 				bool b1 = m_InitSlam(m_slamInitType,m_slamWorkMode);
-				// On failure execution continues: the webcam keeps playing and m_isRunning stays
-				// false, so init properties can still be changed.
+				// On failure the webcam and the Cardboard listener are stopped again, as ReleaseSlam
+				// would; m_isRunning stays false, so init properties can still be changed.
 				if (!b1) {
 					Debug.Log ("init faild");
+					m_webTex.Stop();
+					if (m_slamInitType == ZALRAVIK_SLAM_INIT_TYPE.SINGLE && Application.platform == RuntimePlatform.Android)
+						m_adr_StopCardboard();
 				}
                 EnableBackgroundOrNot(m_showBackGround);
             }
@@ -646,10 +642,9 @@ namespace Zalravik.Slam
             else if (screenScale < imageScale)
             {
                 float showWidth = viewPixelWidth * screenHeight * 1.0f / viewPixelHeight;
-                // Unlike the other branch this one is also multiplied by 0.5, so the X scale is
-                // half the ratio of shown width to screen width. Example: 640x480 on 1000x1000
-                // gives showWidth 1333.3 and a scale of about 0.667.
-                cameraShowScale = showWidth  * 1.0f/ screenWidth * 0.5f;
+                // As in the other branch, the X scale is the ratio of shown width to screen width.
+                // Example: 640x480 on 1000x1000 gives showWidth 1333.3 and a scale of about 1.333.
+                cameraShowScale = showWidth  * 1.0f/ screenWidth;
                 pProjectionArray[0] *= cameraShowScale;
                 pProjectionArray[8] *= cameraShowScale;
             }

@@ -150,9 +150,12 @@ namespace Zalravik.Slam
             FileResult result = new FileResult();
             try
             {
-				// Each setter catches its own errors, so this always reports OK.
-				ZalravikSlamDataXmlConfig.SetMoldelPosition(Vector3.zero);
-				ZalravikSlamDataXmlConfig.SetMoldelRotation(Quaternion.identity);
+				// Each setter catches its own errors and reports them; the first failure is the
+				// reset's result.
+				FileResult position = ZalravikSlamDataXmlConfig.SetMoldelPosition(Vector3.zero);
+				FileResult rotation = ZalravikSlamDataXmlConfig.SetMoldelRotation(Quaternion.identity);
+				if (position.status != FILE_STATUS.OK) return position;
+				if (rotation.status != FILE_STATUS.OK) return rotation;
 
                 result.status = FILE_STATUS.OK;
                 result.message = "Zalravik slam reset XML complete. ";

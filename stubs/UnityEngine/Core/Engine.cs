@@ -58,6 +58,7 @@ namespace UnityEngine
         internal static string pendingScene;
         internal static AsyncOperation pendingAsync;
         internal static string pendingAsyncName;
+        internal static readonly List<AsyncOperation> prompts = new List<AsyncOperation>();
 
         static readonly List<GameObject> objects = new List<GameObject>();
         internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
@@ -310,6 +311,8 @@ namespace UnityEngine
         internal static void Frame()
         {
             LoadPendingScene();
+            foreach (AsyncOperation prompt in prompts) { prompt.progress = 1f; prompt.done = true; }
+            prompts.Clear();
             frameCount++;
             time = frameCount * Step;
 
