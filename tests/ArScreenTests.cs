@@ -252,12 +252,20 @@ public class ArScreenTests
         Assert.Equal(new[] { true }, finished);
         Assert.True(kept != null);
         Assert.False(kept.Audio.isPlaying);
+
+        // Replay sounds the kept sound again from its start, to its end once more
+        kept.Replay();
+        Assert.True(kept.Audio.isPlaying);
+        TestKit.Frames((int)(kept.Time * 30) + 2);
+        Assert.Equal(new[] { true, true }, finished.Where(end => end));
     }
 
     [Fact]
     public void BaseAudio_OffMutesAndVolumePersistAndReachPlayingSources()
     {
         TestKit.FreshEngine();
+        AudioManager.Instance.SetAllVolume(EnumAudioType.Effect, 0.4f);   // no effect plays yet: kept all the same
+        Assert.Equal(0.4f, PlayerPrefs.GetFloat(AudioDefines.EFFECTAUDIOVOLUME));
         AudioManager.Instance.CloseAllVolume(EnumAudioType.Effect);
         AudioPlay play = AudioManager.Instance.CreateForResources(EnumAudioType.Effect, AudioPath.CAMERA, null, true);
         play.Play();

@@ -263,12 +263,12 @@ public class SlamDemoTests
     {
         TestKit.FreshEngine();
         EngineHost.SceneBuilder = name => { new GameObject("built " + name); return true; };
-        List<int> progress = new List<int>();
+        List<float> progress = new List<float>();
         FenraTo.UI.SceneManager.Instance.LoadSceneAsync("Next", p => progress.Add(p));
-        EngineHost.Frame();
+        TestKit.Frames(2);
         Assert.Null(GameObject.Find("built Next"));
         EngineHost.Frame();
-        Assert.Equal(new[] { 1 }, progress);
+        Assert.Equal(new[] { 0.45f, 1f }, progress);   // the load's own progress, then 0.9 reported as loaded
         Assert.Equal("Next", EngineHost.ActiveScene);
         Assert.NotNull(GameObject.Find("built Next"));
 
@@ -298,6 +298,9 @@ public class SlamDemoTests
         switch (kind)
         {
             case "position":
+                GameObject parent = new GameObject("offset parent");   // From and To are world positions
+                parent.transform.position = new Vector3(10, 0, 0);
+                t.SetParent(parent.transform, true);
                 TweenPosition p = go.AddComponent<TweenPosition>();
                 (p.From, p.To, p.Duration, p.StartDelay, p.AnimationCurve, p.playStyle) = (new Vector3(2, 5, 0), new Vector3(3, 5, 0), 1, delay, ease, style);
                 return () => t.position.x - 2;

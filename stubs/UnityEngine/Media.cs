@@ -287,7 +287,7 @@ namespace UnityEngine
             time += Time.deltaTime;
             if (time < clip.length) return;
             if (loop) time -= clip.length;
-            else { time = clip.length; playing = false; }
+            else { time = 0; playing = false; }   // as Unity: a finished source reads time 0
         }
     }
 

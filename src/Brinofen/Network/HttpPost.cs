@@ -49,6 +49,8 @@ namespace Brinofen.Network
                     hb(www.error, www.progress, finishVolume, key, www);
                 }
             }
+            // Disposed after the callback returns, as the GET path does.
+            www.Dispose();
         }
 
     }

@@ -167,14 +167,15 @@ namespace Brinofen.Util
         /// </summary>
         private static void ModifyData(string textPath, string newData, params TextKeys[] keys)
         {
-            // With no file or no matching record, newData is appended, so Modify also inserts.
+            // With no file, an empty file or no matching record, newData is appended, so Modify
+            // also inserts. Keys that FindDatas refuses are refused below.
             if (!File.Exists(textPath))
             {
                 Write(textPath, newData);
                 return;
             }
             List<string> datas = FindDatas(textPath,keys);
-            if (datas == null || datas.Count == 0)
+            if (datas == null ? ReadText(textPath).Count == 0 : datas.Count == 0)
             {
                 Write(textPath, newData);
                 return;

@@ -14,8 +14,9 @@ namespace Brinofen.Util
         {
             try
             {
-                // The whole file is read into memory before hashing.
-                FileStream fs = new FileStream(filePath, FileMode.Open);
+                // The whole file is read into memory before hashing; it is opened for reading only,
+                // so read-only files and files another program writes can be hashed.
+                FileStream fs = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
                 int len = (int)fs.Length;
                 byte[] data = new byte[len];
                 fs.Read(data, 0, len);

@@ -19,18 +19,18 @@ namespace DG.Tweening {
     void Start ()
         {
             if (From != To) {
-                // From is applied as a local position, but the 3D tween goes to To in world space;
-                // the two match only when the parent has no offset.
-                transform.localPosition = From;
-
+                // From is applied in the space the tween goes to To in: world position for 3D
+                // objects, anchored position for UI.
                 Tweener tweener;
             if (transform.GetComponent<RectTransform>() == null)
             {
+                transform.position = From;
                 tweener = transform.DOMove(To, Duration);
             }
             else
             {
-                // DOAnchorPos takes only x and y, so To.z is dropped for UI objects.
+                // DOAnchorPos takes only x and y, so From.z and To.z are dropped for UI objects.
+                transform.GetComponent<RectTransform>().anchoredPosition = From;
                 tweener = transform.GetComponent<RectTransform>().DOAnchorPos(To, Duration);
             }
 

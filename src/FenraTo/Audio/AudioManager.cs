@@ -217,6 +217,7 @@ namespace FenraTo.Audio
             if (!isAdd)
             {
                 Debug.LogWarning(GetType() + "/GetAudioPlay()/添加播放声音失败！");
+                Destroy(play.gameObject);
                 return null;
             }
 

@@ -68,14 +68,15 @@ namespace FenraTo.Audio
         #region 生命周期
         /// <summary>
         /// While playing, the callback fires every frame with finished false. It fires once with
-        /// finished true when the clip position reaches its length.
+        /// finished true when the clip position reaches its length, or when the source has stopped
+        /// at the clip's end (a stopped source reads time 0).
         /// </summary>
         private void Update()
         {
             //播放中更新播放时间，并且判断如果播放结束调用回调
             if (isPlay)
             {
-                this.PlayTime = Audio.time;
+                this.PlayTime = Audio.isPlaying ? Audio.time : this.Time;
                 if (this.Time <= this.PlayTime)
                 {
                     // Destroy takes effect at the end of the frame, so the callback below still
@@ -187,9 +188,10 @@ namespace FenraTo.Audio
         /// </summary>
         public void Replay()
         {
-            // Rewinds to the start through ChangeTime and resumes the per-frame progress tracking
-            // in Update.
+            // Rewinds to the start through ChangeTime, plays the source again (it may be paused or
+            // stopped) and resumes the per-frame progress tracking in Update.
             ChangeTime(0);
+            this.Audio.Play();
             isPlay = true;
         }
 

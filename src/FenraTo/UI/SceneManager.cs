@@ -36,7 +36,7 @@ namespace FenraTo.UI
         #endregion
 
         UnityEngine.AsyncOperation async;
-        int progress = 0;
+        float progress = 0;
         LoadprogressEvent loadprogressEvent;
 
         private void Awake()
@@ -55,7 +55,7 @@ namespace FenraTo.UI
             // as loaded and reported as 1.
             if (async.progress < 0.9f)
             {
-                progress = (int)async.progress;
+                progress = async.progress;
                 if (loadprogressEvent != null)
                     loadprogressEvent(progress);
             }

@@ -86,6 +86,12 @@ namespace FenraTo.UI
             this.duration = _duration;
             this.ease = _ease;
             this.uIAnimationChangedEvent = _uIAnimationChangedEvent;
+            // The kept tween of an earlier open is not auto-killed, so it is killed before a new
+            // one replaces it.
+            if (tween != null)
+            {
+                tween.Kill();
+            }
 
             switch (style)
             {

@@ -69,7 +69,7 @@ namespace FenraTo.UI
         UiTips_InternetUnavailable = 12,
     }
 
-    public delegate void LoadprogressEvent(int progress);
+    public delegate void LoadprogressEvent(float progress);
 
     public delegate void OnTouchEventHandle(GameObject _listener, object _args, params object[] _params);
 

@@ -381,7 +381,7 @@ namespace UnityEngine
             string name = pendingScene;
             if (pendingAsync != null)
             {
-                if (pendingAsync.progress < 0.9f) { pendingAsync.progress = 0.9f; return; }
+                if (pendingAsync.progress < 0.9f) { pendingAsync.progress = Math.Min(0.9f, pendingAsync.progress + 0.45f); return; }
                 if (!pendingAsync.allowSceneActivation) return;
                 name = pendingAsyncName;
             }
