@@ -120,6 +120,9 @@ public class ARManager : MonoBehaviour
             return;
 
         Destroy(target);
+        // Destroy takes effect at the end of the frame, so the field is cleared here for a load
+        // request that follows in the same frame.
+        target = null;
         nowtargetName = null;
         mUserModel.TargetId = null;
 

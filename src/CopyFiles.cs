@@ -36,7 +36,7 @@ public class CopyFiles
         //获取文件名
         string[] str = pPerFilePath.Split('/');
         //组成目标文件夹路径，这里一般再创建一个文件夹，以免跟一些小文件搞混了，看着不方便
-        string path = pPerFilePath.Replace(str[str.Length - 1], null);
+        string path = pPerFilePath.Substring(0, pPerFilePath.Length - str[str.Length - 1].Length);
         //如果文件夹不存在，我们就创建
         if (!Directory.Exists(path))
             Directory.CreateDirectory(path);

@@ -39,6 +39,8 @@ public class DataInteraction : MonoBehaviour
     void OnDestroy()
     {
         DebugManager.Log("DataInteraction OnDestroy 191015");
+        // The model outlives this object, so its event must not keep calling it.
+        mUserModel.valueUpdateEvent -= OnValueUpdateEvenArgs;
         if (!Application.isEditor)
         {
             // After release the handle must not be passed to any NativeData call.

@@ -73,7 +73,9 @@ public class ImageQRcode : MonoBehaviour
         // aspect ratio. For example, a 2 MB file becomes 512x512 whatever its original size.
         if (bytes.Length / 1024 > 512)
         {
-            string result = DecodeFromImage(ScaleTexture(texture2D, 512, 512));
+            Texture2D scaled = ScaleTexture(texture2D, 512, 512);
+            string result = DecodeFromImage(scaled);
+            Destroy(scaled);
             if (string.IsNullOrEmpty(result))
             {
                 UIManager.Instance.OpenUIAnewCustomPath(EnumUIType.UiTips_SystemOne, "Ui/Tips/UiTips_SystemOneVertical", "图片解码失败！", vector3);
@@ -120,7 +122,8 @@ public class ImageQRcode : MonoBehaviour
             }
         }
         #endregion
-
+        // Only the decoded text is kept; the picture's texture is released after each pick.
+        Destroy(texture2D);
     }
 
     /// <summary>

@@ -151,7 +151,7 @@ public class RotatingZoomObject : MonoBehaviour
         {
             modelCamera.transform.localPosition = Vector3.zero;
             modelCamera.transform.localEulerAngles = Vector3.zero;
-            modelCamera.transform.localScale = Vector3.zero;
+            modelCamera.transform.localScale = Vector3.one;
         }
     }
 

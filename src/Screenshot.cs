@@ -8,9 +8,9 @@ public class Screenshot {
     private static Texture2D _shot;
     private static Texture2D m_Shot {
         get {
-            if (_shot == null) {
-                // Both buffers are sized once from the screen, so a later resolution or
-                // orientation change leaves them at the old size.
+            // Both buffers are sized from the screen and made again when its resolution or
+            // orientation has changed since.
+            if (_shot == null || _shot.width != Screen.width || _shot.height != Screen.height) {
                 _shot = new Texture2D(Screen.width, Screen.height, TextureFormat.RGB24, false);
             }
             return _shot;
@@ -19,7 +19,8 @@ public class Screenshot {
 
     private static RenderTexture tempTex {
         get {
-            if (_tempTex == null) {
+            if (_tempTex == null || _tempTex.width != Screen.width || _tempTex.height != Screen.height) {
+                if (_tempTex != null) Object.Destroy(_tempTex);
                 _tempTex = new RenderTexture(Screen.width, Screen.height, 24);
             }
             return _tempTex;

@@ -11,10 +11,6 @@ public delegate void LoadModeCallback(string resName, GameObject go);
 
 public class TargetManager : MonoBehaviour
 {
-    private string sceneName;
-    private string abName;
-    private string assetName;
-
     private Transform parent;
 
     private LoadModeCallback loadModeCallback;
@@ -29,7 +25,7 @@ public class TargetManager : MonoBehaviour
     public void LoadModeById(string id, LoadModeCallback callback){
 
         // Only the latest callback is kept; a second request before the first finishes replaces
-        // it, and loads share the name fields below.
+        // it. Each load hands its own names on to its completion.
         loadModeCallback = callback;
 
         TargetImageJson info = MonoSingleton<TartgetConfig>.Instance.GetInfoById(id);
@@ -56,10 +52,10 @@ public class TargetManager : MonoBehaviour
                         CloseLoding();
                     }else if (finish)
                     {
-                        sceneName = info.Id;
-                        abName = modelName + "/Model.data";
-                        assetName = modelName + ".prefab";
-                        StartCoroutine(AssetBundleMgr.Instance.LoadAssetBundlePack(sceneName, abName,DelLoadComplete));
+                        string sceneName = info.Id;
+                        string abName = modelName + "/Model.data";
+                        string assetName = modelName + ".prefab";
+                        StartCoroutine(AssetBundleMgr.Instance.LoadAssetBundlePack(sceneName, abName, (loadError, loadCompleteAbName) => DelLoadComplete(loadError, loadCompleteAbName, sceneName, assetName)));
                         CloseLoding();
 
                     }
@@ -68,10 +64,10 @@ public class TargetManager : MonoBehaviour
         }
         else if(targetImageType == TargetImageType.RedPacket)
         {
-            sceneName = "RedPacket";
-            abName = "RedPacket/Model.data";
-            assetName = "RedPacket.prefab";
-            StartCoroutine(AssetBundleMgr.Instance.LoadAssetBundlePack(sceneName, abName, DelLoadComplete));
+            string sceneName = "RedPacket";
+            string abName = "RedPacket/Model.data";
+            string assetName = "RedPacket.prefab";
+            StartCoroutine(AssetBundleMgr.Instance.LoadAssetBundlePack(sceneName, abName, (loadError, loadCompleteAbName) => DelLoadComplete(loadError, loadCompleteAbName, sceneName, assetName)));
         }
     }
 
@@ -90,13 +86,17 @@ public class TargetManager : MonoBehaviour
     }
 
     /// <summary>
-    /// The error argument is not checked; the asset is created from the names set by the last
-    /// request.
+    /// The asset is created from the names of the load that completed; a failed load (already
+    /// logged by AssetBundleMgr) creates nothing.
     /// </summary>
-    private void DelLoadComplete(string error, string loadCompleteAbName)
+    private void DelLoadComplete(string error, string loadCompleteAbName, string sceneName, string assetName)
     {
         Debug.Log("loadCompleteAbName:" + loadCompleteAbName);
-        GameObject go = Instantiate(AssetBundleMgr.Instance.LoadAsset(sceneName, abName, assetName, false), parent) as GameObject;
+        if (!string.IsNullOrEmpty(error))
+        {
+            return;
+        }
+        GameObject go = Instantiate(AssetBundleMgr.Instance.LoadAsset(sceneName, loadCompleteAbName, assetName, false), parent) as GameObject;
         go.name = sceneName;
         if (loadModeCallback != null)
         {

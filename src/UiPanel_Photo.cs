@@ -49,6 +49,11 @@ public class UiPanel_Photo : BaseUI
             {
                 return;
             }
+            // As with the close button, the save panel is closed so it does not outlive this panel.
+            if (UIManager.Instance.GetIsOpenUI(EnumUIType.UiPanel_SavePhoto))
+            {
+                UIManager.Instance.CloseUI(EnumUIType.UiPanel_SavePhoto);
+            }
             btnCloseImage.DOFade(0, 0.3f);
             uIAnimation.CloseUIAnimation();
         }
@@ -132,7 +137,6 @@ public class UiPanel_Photo : BaseUI
                     {
                         UIManager.Instance.OpenUiCustomPath(EnumUIType.UiPanel_Share, "Ui/Panel/UiPanel_ShareVertical", texture);
                     }
-                    UIManager.Instance.OpenUI(EnumUIType.UiPanel_Share, texture);
                 }
                 break;
         }

@@ -60,7 +60,19 @@ public class ArScreenTests
         Assert.Contains("UiPanel_Photo [UiPanel_Photo]", s[3]);
         Assert.DoesNotContain("UiPanel_Photo [", s[4]);
         Assert.DoesNotContain("UiPanel_Photo [", s[5]);
+        Assert.DoesNotContain("UiPanel_SavePhoto [", s[5]);
         Assert.Contains("UiScene_AR [UiScene_AR]", s[5]);
+    }
+
+    [Fact]
+    public void Photo_AfterTheScreenTurnsIsSavedAtTheNewSize()
+    {
+        using Device device = new Device();
+        device.Run(Shown(device, "20001", 4) + "tap BtnPictures\nwait 1\ntap BtnClose\nwait 1\ntap BtnClose\nwait 1\n"
+            + "camera " + device.Target("10001") + "\nwait 3\ncamera none\ntap BtnClose\nwait 1\ntap BtnPictures\nwait 1\ntap BtnSava\nwait 1\n");
+        Texture2D photo = new Texture2D(2, 2);
+        photo.LoadImage(File.ReadAllBytes(Assert.Single(Directory.GetFiles(Path.Combine(device.Storage, "DCIM", "Camera")))));
+        Assert.Equal((1920, 1080), (photo.width, photo.height));   // landscape, though the first shot was portrait
     }
 
     [Fact]

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using FenraTo.UI;
 using FenraTo.Data;
 using Mx.Res;
 using UnityEngine;
@@ -143,7 +144,7 @@ public class ArTests
     public void Job5_RotatingZoomObject_DragTurnsOneAxisZoomStaysWithinLimitsResetRestores()
     {
         TestKit.FreshEngine();
-        new GameObject("ModelCamera");
+        GameObject modelCamera = new GameObject("ModelCamera");
         GameObject controller = new GameObject("ModelController");
         Transform horizontal = new GameObject("Horizontal").transform, vertical = new GameObject("Vertical").transform;
         horizontal.SetParent(controller.transform, false);
@@ -185,6 +186,7 @@ public class ArTests
         Assert.Equal(Vector3.one, controller.transform.localScale);
         Assert.Equal(Vector3.zero, horizontal.localEulerAngles);
         Assert.Equal(Vector3.zero, vertical.localEulerAngles);
+        Assert.Equal(Vector3.one, modelCamera.transform.localScale);
     }
 
     [Fact]
@@ -238,11 +240,43 @@ public class ArTests
             string output = device.Run(Scan(device, "20001") + "gyro 0 0.7071068 0 0.7071068\nframes 2\nshow\n"
                 + "tap BtnClose\nwait 1\nshow\ncamera " + device.Target("10001") + "\nwait 3\ngyro 0.1 0.2 0.3 0.927\nframes 2\nshow");
             string[] screens = output.Split("=== screen").Skip(1).ToArray();
-            Assert.Contains("ModelCamera [Camera GyroController ClickModelManager] scale=(0.00, 0.00, 0.00) rotation=(0.0, 270.0, 0.0)\n", screens[0]);
-            Assert.Contains("ModelCamera [Camera GyroController(off) ClickModelManager] scale=(0.00, 0.00, 0.00)\n", screens[1]);
+            Assert.Contains("ModelCamera [Camera GyroController ClickModelManager] rotation=(0.0, 270.0, 0.0)\n", screens[0]);
+            Assert.Contains("ModelCamera [Camera GyroController(off) ClickModelManager]\n", screens[1]);
             Assert.Contains("10001 [Animator PlayerStateManager]", screens[2]);
-            Assert.Contains("ModelCamera [Camera GyroController(off) ClickModelManager] scale=(0.00, 0.00, 0.00)\n", screens[2]);
+            Assert.Contains("ModelCamera [Camera GyroController(off) ClickModelManager]\n", screens[2]);
         }
+    }
+
+    /// <summary>In-process: the host starts the app in AR mode, against the test process's server; its screens and ARManager are up.</summary>
+    static UserModel ArMode()
+    {
+        TestKit.Scene("Main");
+        DataInteraction.SetSceneID("2");
+        TestKit.FramesUntil(() => UnityEngine.Object.FindObjectOfType<ARManager>() != null && UIManager.Instance.GetIsOpenUI(EnumUIType.UiScene_Main));
+        TestKit.Frames(2);
+        return ModelMgr.Instance.GetModel<UserModel>();
+    }
+
+    static string[] Models() { return GameObject.Find("ModelController/Horizontal/Vertical/Model").transform.Cast<Transform>().Select(t => t.name).ToArray(); }
+
+    [Fact]
+    public void ARManager_EachLoadShowsItsOwnModel_DeleteThenLoadInOneFrameLoadsAgain()
+    {
+        UserModel user = ArMode();
+        // the animal's bundle is downloaded; before it is loaded, the red envelope is asked for
+        user.UpdateValue("OnLoadTarget", user.TargetId = "10001");
+        TestKit.FramesUntil(() => !UIManager.Instance.GetIsOpenUI(EnumUIType.UiPanel_Loading));
+        user.UpdateValue("OnLoadTarget", user.TargetId = "20001");
+        TestKit.Frames(3);
+        Assert.Contains("10001", Models());
+        Assert.Contains("RedPacket", Models());
+
+        GameObject shown = GameObject.Find("ModelController/Horizontal/Vertical/Model/RedPacket");
+        user.UpdateValue("OnDeleteTarget", "AnimalList");
+        user.UpdateValue("OnLoadTarget", user.TargetId = "20001");
+        TestKit.Frames(3);
+        Assert.True(shown == null);
+        Assert.Contains("RedPacket", Models());
     }
 
     [Fact]

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using FenraTo.Data;
 using FenraTo.UI;
 using UnityEngine;
 using Xunit;
@@ -190,6 +191,22 @@ public class StartupTests
         updates.AddRange(new[] { T("a", "1", "2", "1"), T("b", "1", "1", "2"), T("c", "1", "1", "1"), T("d", "2", "1", "1") });
         typeof(TargetImageUpdate).GetMethod("CalculationSize", flags).Invoke(update, null);
         Assert.Equal(100 + 10 + 110 + 100, (double)typeof(TargetImageUpdate).GetField("volume", flags).GetValue(update));
+    }
+
+    [Fact]
+    public void DataInteraction_OnceGoneNoLongerAnswersTheModel()
+    {
+        TestKit.FreshEngine();
+        GameObject bridge = new GameObject("DataInteraction");
+        bridge.AddComponent<DataInteraction>();
+        UnityEngine.Object.Destroy(bridge);
+        EngineHost.Frame();
+        TextWriter console = System.Console.Out;
+        StringWriter log = new StringWriter();
+        System.Console.SetOut(log);
+        try { ModelMgr.Instance.GetModel<UserModel>().UpdateValue(Define.CLICKRETUREHOMEBUTTON, "BtnHome"); }
+        finally { System.Console.SetOut(console); }
+        Assert.DoesNotContain("OnClickReturnHomeButton", log.ToString());
     }
 
     [Fact]
