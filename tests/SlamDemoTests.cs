@@ -115,7 +115,7 @@ public class SlamDemoTests
     [Fact]
     public void InitSlam_DoesNotWaitForThePermissionPromptAndTheCameraStartsOnceGranted()
     {
-        ZalraVikSlamEngine slam = SlamDemo();
+        SlamDemo();
         EngineHost.PermissionOn = false;
         Gui("RECOG_2D");
         Assert.True(Task.Run(() => Gui("InitSlam")).Wait(10000), "InitSlam blocked the frames");

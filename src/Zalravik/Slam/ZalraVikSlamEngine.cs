@@ -331,7 +331,7 @@ namespace Zalravik.Slam
                 //Request camera authorization
                 // The answer is not waited for here: a wait on the main thread blocks the frames the
                 // prompt needs. Update starts the stopped camera again once access is granted.
-                AsyncOperation op = Application.RequestUserAuthorization(UserAuthorization.WebCam);
+                Application.RequestUserAuthorization(UserAuthorization.WebCam);
 
                 // Init webcam image
                 WebCamDevice[] devices = WebCamTexture.devices;
