@@ -21,15 +21,15 @@ public class ARCamera : MonoBehaviour
             return null;
         }
 
-        ARCamera zalraVikCamera = camera.gameObject.AddComponent<ARCamera>();
+        ARCamera arCamera = camera.gameObject.AddComponent<ARCamera>();
 
-        zalraVikCamera.attachCamera = camera;
+        arCamera.attachCamera = camera;
         // InitCamera runs right after AddComponent, so eye still has its default value here and
         // cannot be chosen by the caller first.
-        zalraVikCamera.InitCamera(IntrinsicsHelper.GetCameraProjectionMatrix(IntrinsicsHelper.GetCameraIntrinsics(ZALRAVIK_SLAM_CAMERA_MODE.SINGLE), camera.nearClipPlane,
+        arCamera.InitCamera(IntrinsicsHelper.GetCameraProjectionMatrix(IntrinsicsHelper.GetCameraIntrinsics(ZALRAVIK_SLAM_CAMERA_MODE.SINGLE), camera.nearClipPlane,
             camera.farClipPlane));
 
-        return zalraVikCamera;
+        return arCamera;
     }
 
     /// <summary>

@@ -221,23 +221,23 @@ public class DataInteraction : MonoBehaviour
             case Define.ONCLICKREDENVELOPES:
                 // Red-envelope and story clicks need a tracked TargetId with a config entry. If
                 // the lookup fails, the click is logged and dropped.
-                var infoRpIic = TartgetConfig.Instance.GetInfoById(mUserModel.TargetId);
-                if (infoRpIic == null)
+                var redEnvelopeInfo = TartgetConfig.Instance.GetInfoById(mUserModel.TargetId);
+                if (redEnvelopeInfo == null)
                 {
                     DebugManager.LogError(GetType() + "/获取配置表失败! TargetId:" + mUserModel.TargetId);
                     return;
                 }
 
-                OnClickRedEnvelopes(infoRpIic.Id);
+                OnClickRedEnvelopes(redEnvelopeInfo.Id);
                 break;
             case Define.ONCLICKLISTENSTORY:
-                var infoIic = TartgetConfig.Instance.GetInfoById(mUserModel.TargetId);
-                if (infoIic == null)
+                var storyInfo = TartgetConfig.Instance.GetInfoById(mUserModel.TargetId);
+                if (storyInfo == null)
                 {
                     DebugManager.LogError(GetType() + "/获取配置表失败! TargetId:" + mUserModel.TargetId);
                     return;
                 }
-                OnCLickListenStory(infoIic.CnName);
+                OnCLickListenStory(storyInfo.CnName);
                 break;
         }
     }

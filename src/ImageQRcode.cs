@@ -12,7 +12,7 @@ public class ImageQRcode : MonoBehaviour
 {
     private UserModel mUserModel;
 
-    private Vector3 vector3 = new Vector3(0, -380, 0);
+    private Vector3 tipsPosition = new Vector3(0, -380, 0);
 
     private void Start()
     {
@@ -36,7 +36,7 @@ public class ImageQRcode : MonoBehaviour
             }
             else
             {
-                UIManager.Instance.OpenUIAnewCustomPath(EnumUIType.UiTips_SystemOne, "Ui/Tips/UiTips_SystemOneVertical", "图片解码失败！", vector3);
+                UIManager.Instance.OpenUIAnewCustomPath(EnumUIType.UiTips_SystemOne, "Ui/Tips/UiTips_SystemOneVertical", "图片解码失败！", tipsPosition);
                 // Re-enables live camera scanning so the user can keep scanning after a failed or
                 // cancelled pick.
                 mUserModel.UpdateValue("PlayQRcode", transform.name);
@@ -78,7 +78,7 @@ public class ImageQRcode : MonoBehaviour
             Destroy(scaled);
             if (string.IsNullOrEmpty(result))
             {
-                UIManager.Instance.OpenUIAnewCustomPath(EnumUIType.UiTips_SystemOne, "Ui/Tips/UiTips_SystemOneVertical", "图片解码失败！", vector3);
+                UIManager.Instance.OpenUIAnewCustomPath(EnumUIType.UiTips_SystemOne, "Ui/Tips/UiTips_SystemOneVertical", "图片解码失败！", tipsPosition);
                 mUserModel.UpdateValue("PlayQRcode", transform.name);
                 mUserModel.UpdateValue("OnImageQRcodeEnd", transform.name);
             }
@@ -105,7 +105,7 @@ public class ImageQRcode : MonoBehaviour
             string result = DecodeFromImage(texture2D);//将图片传给二维码算法识别
             if (string.IsNullOrEmpty(result))
             {
-                UIManager.Instance.OpenUIAnewCustomPath(EnumUIType.UiTips_SystemOne, "Ui/Tips/UiTips_SystemOneVertical", "图片解码失败！", vector3);
+                UIManager.Instance.OpenUIAnewCustomPath(EnumUIType.UiTips_SystemOne, "Ui/Tips/UiTips_SystemOneVertical", "图片解码失败！", tipsPosition);
                 mUserModel.UpdateValue("PlayQRcode", transform.name);
                 mUserModel.UpdateValue("OnImageQRcodeEnd", transform.name);
             }

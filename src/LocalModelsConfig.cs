@@ -28,17 +28,17 @@ public class LocalModelsConfig : MonoSingleton<LocalModelsConfig> {
     /// <summary>
     /// Updates the cache and the file record with the same Id, adding the entry if it is new.
     /// </summary>
-    public void Modify(LocalModelsInfoJson targetImageJson)
+    public void Modify(LocalModelsInfoJson localModelsInfoJson)
     {
-        if (dicLocalData.ContainsKey(targetImageJson.Id))
+        if (dicLocalData.ContainsKey(localModelsInfoJson.Id))
         {
-            dicLocalData[targetImageJson.Id] = targetImageJson;
+            dicLocalData[localModelsInfoJson.Id] = localModelsInfoJson;
         }else{
-            dicLocalData.Add(targetImageJson.Id, targetImageJson);
+            dicLocalData.Add(localModelsInfoJson.Id, localModelsInfoJson);
         }
 
-        string json = JsonUtility.ToJson(targetImageJson);
-        JsonTextUtil.Modify(mUserModel.LocalModelsConfigPath(), json, "Id", targetImageJson.Id);
+        string json = JsonUtility.ToJson(localModelsInfoJson);
+        JsonTextUtil.Modify(mUserModel.LocalModelsConfigPath(), json, "Id", localModelsInfoJson.Id);
     }
 
     /// <summary>
@@ -64,11 +64,11 @@ public class LocalModelsConfig : MonoSingleton<LocalModelsConfig> {
         }
         for (int i = 0; i < readData.Count; i++)
         {
-            LocalModelsInfoJson targetImageJson = JsonUtility.FromJson<LocalModelsInfoJson>(readData[i]);
+            LocalModelsInfoJson localModelsInfoJson = JsonUtility.FromJson<LocalModelsInfoJson>(readData[i]);
             // For duplicate Ids in the file the first line wins.
-            if (!dicLocalData.ContainsKey(targetImageJson.Id))
+            if (!dicLocalData.ContainsKey(localModelsInfoJson.Id))
             {
-                dicLocalData.Add(targetImageJson.Id, targetImageJson);
+                dicLocalData.Add(localModelsInfoJson.Id, localModelsInfoJson);
             }
         }
     }

@@ -28,7 +28,7 @@ public class QRcode : MonoBehaviour
     /// <summary>
     /// The reader is created once and reused for every periodic camera check.
     /// </summary>
-    private BarcodeReader barcodeRender = new BarcodeReader();
+    private BarcodeReader barcodeReader = new BarcodeReader();
 
     private ZalraVikController zalraVikController;
 
@@ -84,14 +84,14 @@ public class QRcode : MonoBehaviour
     /// <summary>
     /// 检查二维码
     /// </summary>
-    private void CheckQRCode(Color32[] bytes, int width, int height)
+    private void CheckQRCode(Color32[] colors, int width, int height)
     {
         // Checked again because isIdentify can change between polls through model events.
         if (!isIdentify)
         {         
             return;
         }
-        Result result = barcodeRender.Decode(bytes, width, height);
+        Result result = barcodeReader.Decode(colors, width, height);
         if (result != null)
         {
            AudioManager.Instance.CreateForResources(EnumAudioType.Effect, "Audio/Scanning", null, false, true, null).Play();

@@ -169,8 +169,8 @@ public class RotatingZoomObject : MonoBehaviour
         {
             mouseX = Input.GetAxis("Mouse X");
             mouseY = Input.GetAxis("Mouse Y");
-            float mg = mouseX > 0 ? mouseX : -mouseX;
-            float md = mouseY > 0 ? mouseY : -mouseY;
+            float absMouseX = mouseX > 0 ? mouseX : -mouseX;
+            float absMouseY = mouseY > 0 ? mouseY : -mouseY;
             // Both branches flip the sign, so horizontal drags always turn the model opposite to
             // the drag direction.
             if (mouseX > 0)
@@ -184,7 +184,7 @@ public class RotatingZoomObject : MonoBehaviour
 
             // Only the dominant axis moves per frame. Horizontal drags spin the Vertical child
             // around Y, and vertical drags tilt the Horizontal parent around X.
-            if (mg > md)
+            if (absMouseX > absMouseY)
             {
                 rotateVertical.Rotate(0, mouseX * Time.deltaTime * rotateXSpeed, 0);
             }
@@ -200,8 +200,8 @@ public class RotatingZoomObject : MonoBehaviour
         Touch newTouch1 = Input.GetTouch(0);
         mouseX = newTouch1.deltaPosition.x;
         mouseY = newTouch1.deltaPosition.y;
-        float mg = mouseX > 0 ? mouseX : -mouseX;
-        float md = mouseY > 0 ? mouseY : -mouseY;
+        float absMouseX = mouseX > 0 ? mouseX : -mouseX;
+        float absMouseY = mouseY > 0 ? mouseY : -mouseY;
         if (mouseX > 0)
         {
             mouseX = -mouseX;
@@ -211,7 +211,7 @@ public class RotatingZoomObject : MonoBehaviour
             mouseX = -mouseX;
         }
 
-        if (mg > md)
+        if (absMouseX > absMouseY)
         {
             // At speed 100/20 = 5, a 20 px drag in a 1/60 s frame turns 20 × (1/60) × 5 ≈ 1.67
             // degrees.

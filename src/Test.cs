@@ -23,8 +23,8 @@ public class Test : MonoBehaviour
         if (GameObject.Find("ARManager") == null )
         {
             //生成实例对象
-            GameObject obj1 = Instantiate(Resources.Load("Prefabs/ARManager")) as GameObject;
-            obj1.name = "ARManager";
+            GameObject arManager = Instantiate(Resources.Load("Prefabs/ARManager")) as GameObject;
+            arManager.name = "ARManager";
         }
 
        

@@ -27,7 +27,7 @@ public class ZalraVikController : MonoBehaviour {
     private bool isStartZalravik = false;
 
     Queue<Action> actions = new Queue<Action>();
-    private Color32[] bytes;
+    private Color32[] pixels;
 
     /// <summary>
     /// Set while init or dispose runs; read across threads because init runs in the background.
@@ -65,11 +65,11 @@ public class ZalraVikController : MonoBehaviour {
 				Action action = actions.Dequeue();
 				action();
 			}
-			bytes = webcamVideoManager.texture.GetPixels32();
+			pixels = webcamVideoManager.texture.GetPixels32();
 			// Frames of 10000 pixels or fewer are skipped, so an uninitialised camera texture is
 			// not sent to the recognizer.
-			if (bytes.Length > 10000 && slamPtrHandler != null) { 
-            	slamPtrHandler.m_UpdateSlamPorcess (bytes);
+			if (pixels.Length > 10000 && slamPtrHandler != null) { 
+            	slamPtrHandler.m_UpdateSlamPorcess (pixels);
 			}
         }
     }

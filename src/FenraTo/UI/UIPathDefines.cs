@@ -56,26 +56,26 @@ namespace FenraTo.UI
         /// </summary>
         public void SetPrefabPath()
         {
-            var movieFolder = Enum.GetValues(typeof(EnumUIType));
+            var uiTypes = Enum.GetValues(typeof(EnumUIType));
             // A name with none of the four prefixes gets no entry, and its lookup returns null.
-            foreach (EnumUIType movie in movieFolder)
+            foreach (EnumUIType uiType in uiTypes)
             {
                 //将UI显示类型分类统一处理
-                if (movie.ToString().StartsWith("UiScene_"))
+                if (uiType.ToString().StartsWith("UiScene_"))
                 {
-                    SetPrefabPath(EnumLayerType.scene, movie);
+                    SetPrefabPath(EnumLayerType.scene, uiType);
                 }
-                if (movie.ToString().StartsWith("UiPanel_"))
+                if (uiType.ToString().StartsWith("UiPanel_"))
                 {
-                    SetPrefabPath(EnumLayerType.panel, movie);
+                    SetPrefabPath(EnumLayerType.panel, uiType);
                 }
-                if (movie.ToString().StartsWith("UiNotice_"))
+                if (uiType.ToString().StartsWith("UiNotice_"))
                 {
-                    SetPrefabPath(EnumLayerType.Notice, movie);
+                    SetPrefabPath(EnumLayerType.Notice, uiType);
                 }
-                if (movie.ToString().StartsWith("UiTips_"))
+                if (uiType.ToString().StartsWith("UiTips_"))
                 {
-                    SetPrefabPath(EnumLayerType.Tips, movie);
+                    SetPrefabPath(EnumLayerType.Tips, uiType);
                 }
             }
         }

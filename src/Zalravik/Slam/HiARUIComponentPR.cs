@@ -95,10 +95,10 @@ namespace Zalravik.Slam
             pInputMin.onEndEdit.AddListener((e) =>
             {
                 float value = 0;
-                bool modeSuccess = float.TryParse(e, out value);
+                bool parseSuccess = float.TryParse(e, out value);
 
                 //monitor the min value To prevent beyond range
-                if (!modeSuccess || value >= 0)
+                if (!parseSuccess || value >= 0)
                 {
                     switch (ZalravikUIComponentMode)
                     {
@@ -122,10 +122,10 @@ namespace Zalravik.Slam
             pInputMax.onEndEdit.AddListener((e) =>
             {
                 float value = 0;
-                bool modeSuccess = float.TryParse(e, out value);
+                bool parseSuccess = float.TryParse(e, out value);
 
                 //Monitoring input max value, to prevent out of range.
-                if (!modeSuccess || value <= 0)
+                if (!parseSuccess || value <= 0)
                 {
                     switch (ZalravikUIComponentMode)
                     {

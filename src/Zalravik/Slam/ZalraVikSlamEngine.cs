@@ -262,12 +262,12 @@ namespace Zalravik.Slam
             int count = 0;
             // Two-step native read: first the point count, then a caller-allocated array of that
             // size to fill. A zero count gives an empty result.
-            int x=_sub_hsgpcpc_(m_slamAdress,ref count);
-            Debug.Log(x);
+            int countResult=_sub_hsgpcpc_(m_slamAdress,ref count);
+            Debug.Log(countResult);
             Debug.Log(count);
             tagZalravikSlamPoint3D[] cpoint = new tagZalravikSlamPoint3D[count];
-            var er = _sub_hsgpcps_(m_slamAdress, cpoint, cpoint.Length);
-            Debug.Log(er);
+            var pointsResult = _sub_hsgpcps_(m_slamAdress, cpoint, cpoint.Length);
+            Debug.Log(pointsResult);
             List<Vector3> vpoint = new List<Vector3>();
             foreach (var item in cpoint)
             {
@@ -346,10 +346,10 @@ namespace Zalravik.Slam
 				Debug.Log ("[ZalraVikEngine]: device name:" + deviceName+string.Format("    rect : {0},{1}",m_webTex.width,m_webTex.height));
 
                 // 创建slam引擎
-				bool b1 = m_InitSlam(m_slamInitType,m_slamWorkMode);
+				bool initSucceeded = m_InitSlam(m_slamInitType,m_slamWorkMode);
 				// On failure the webcam and the Cardboard listener are stopped again, as ReleaseSlam
 				// would; m_isRunning stays false, so init properties can still be changed.
-				if (!b1) {
+				if (!initSucceeded) {
 					Debug.Log ("init faild");
 					m_webTex.Stop();
 					if (m_slamInitType == ZALRAVIK_SLAM_INIT_TYPE.SINGLE && Application.platform == RuntimePlatform.Android)
