@@ -15,14 +15,11 @@ public class GetDeviceInformation : MonoBehaviour
     /// <returns></returns>
     public static string GetTime()
     {
-        string time = null;
-
         DateTime timeNow = DateTime.Now;
         // "hh" is a 12-hour clock, so the suffix comes from Hour. For example, 13:05 gives "01:05
         // PM" and 00:30 gives "12:30 AM".
-        time = timeNow.Hour >= 12 ? timeNow.ToString("hh:mm") + " PM" :
+        return timeNow.Hour >= 12 ? timeNow.ToString("hh:mm") + " PM" :
                                 timeNow.ToString("hh:mm") + " AM";
-        return time;
     }
     #endregion
 

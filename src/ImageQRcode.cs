@@ -147,7 +147,7 @@ public class ImageQRcode : MonoBehaviour
             // px is a row-major index; px % targetWidth is the column and floor(px / targetWidth)
             // is the row, both scaled to 0..1 for bilinear sampling.
             rpixels[px] = source.GetPixelBilinear(incX * ((float)px % targetWidth),
-            incY * ((float)Mathf.Floor(px / targetWidth)));
+            incY * Mathf.Floor(px / targetWidth));
         }
 
         result.SetPixels(rpixels, 0);

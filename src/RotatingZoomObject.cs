@@ -55,7 +55,7 @@ public class RotatingZoomObject : MonoBehaviour
         rotateHorizontal = transform.Find("Horizontal");
         rotateVertical = transform.Find("Horizontal/Vertical");
 
-        modelCamera = GameObject.Find("ModelCamera").gameObject;
+        modelCamera = GameObject.Find("ModelCamera");
 
     }
     private void Update()

@@ -161,8 +161,7 @@ public class UiScene_AR : BaseUI
         else
         {
             // For a vertical screen, the same panel type is loaded from a different prefab path.
-            string UiPanel_PhotoVertical = "Ui/Panel/UiPanel_PhotoVertical";
-            UIManager.Instance.OpenUiCustomPath(EnumUIType.UiPanel_Photo, UiPanel_PhotoVertical, image, screenOrientType);
+            UIManager.Instance.OpenUiCustomPath(EnumUIType.UiPanel_Photo, "Ui/Panel/UiPanel_PhotoVertical", image, screenOrientType);
         }
     }
 }

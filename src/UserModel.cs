@@ -68,15 +68,13 @@ public class UserModel : BaseModel
     /// <returns>The wipe time sign.</returns>
     public string GetWipeTimeSign()
     {
-        string result;
         DateTime time = System.DateTime.Now;
         // Stripping the separators leaves 14 digits (year, month, day, hour, minute, second) in
         // local time. Two calls within the same second return the same value.
         string wtsTime = time.ToString("yyyy-MM-ddHH:mm:ss");
         wtsTime = wtsTime.Replace("-", "");
         wtsTime = wtsTime.Replace(":", "");
-        result = wtsTime.Trim();
-        return result;
+        return wtsTime.Trim();
     }
 
     /// <summary>

@@ -16,7 +16,7 @@ namespace FenraTo.UI
             GameObject eventsystem = GameObject.Find("EventSystem");
             if (eventsystem == null)
             {
-                GameObject eventsystemRoot = GameObject.Instantiate(Resources.Load<GameObject>("EventSystem"), this.transform) as GameObject;
+                GameObject eventsystemRoot = GameObject.Instantiate(Resources.Load<GameObject>("EventSystem"), this.transform);
                 eventsystemRoot.name = "EventSystem";
             }
         }

@@ -68,7 +68,7 @@ namespace FenraTo.UI
                 return;
             }
 
-            GameObject go = Object.Instantiate(prefab, GetLayer(uiType)) as GameObject;
+            GameObject go = Object.Instantiate(prefab, GetLayer(uiType));
             go.name = prefab.name;
             BaseUI ui = (go.GetComponent(script) ?? go.AddComponent(script)) as BaseUI;
             ui.SceneArgs = uiParams;

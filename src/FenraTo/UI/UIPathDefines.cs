@@ -126,10 +126,9 @@ namespace FenraTo.UI
 
         public static Type GetUIScriptByType(EnumUIType _uiType)
         {
-            Type ty = null;
             // A bare name only resolves a class in the global namespace of the calling assembly or
             // the core library.
-            ty = Type.GetType(_uiType.ToString());
+            Type ty = Type.GetType(_uiType.ToString());
 
             if (ty == null)
             {

@@ -563,7 +563,7 @@ namespace Zalravik.Slam
                 }
                 // In multi-image mode every path is passed at once; the index the tracker reports
                 // later refers to this array.
-                iresult = SlamPlugin.zalravikSlamCreateWithMultiImages(1, m_dataPath, (int)pInitMode, ref intrinsics, ref m_slamAdress);
+                iresult = SlamPlugin.zalravikSlamCreateWithMultiImages((int)ZALRAVIK_SLAM_INIT_TYPE.RECOG_2D, m_dataPath, (int)pInitMode, ref intrinsics, ref m_slamAdress);
                 if (iresult != 0)
                 {
                     Debug.Log(m_dataPath);
@@ -1111,8 +1111,8 @@ namespace Zalravik.Slam
             // Sreeen Size
 			float screenWidth = Screen.width;
 			float screenHeight = Screen.height;
-			float screenScale = (float)screenWidth / (float)screenHeight;
-			float textureScale = (float)textureWidth / (float)textureHeight;
+			float screenScale = screenWidth / screenHeight;
+			float textureScale = textureWidth / textureHeight;
             float viewportRatio = 1.0f;
             // 摄像机显示截取 比 屏幕 更长，，裁剪图像上下
             if (screenScale > textureScale)
@@ -1120,8 +1120,8 @@ namespace Zalravik.Slam
                 // Screen is wider than the image: the image is scaled to screen width and its
                 // excess height is cropped equally top and bottom. Example: 640x480 on 2000x1000
                 // gives height 1500, ratio (1-1000/1500)/2 = 0.1667, so V runs 0.1667..0.8333.
-                float height = ((float)textureHeight * (float)screenWidth) / (float)textureWidth;
-                viewportRatio = (1.0f - ((float)screenHeight / height)) / 2.0f;
+                float height = (textureHeight * screenWidth) / textureWidth;
+                viewportRatio = (1.0f - (screenHeight / height)) / 2.0f;
                 yCoordMax = 1.0f - viewportRatio;
                 yCoord = viewportRatio;
             }
@@ -1130,8 +1130,8 @@ namespace Zalravik.Slam
             {
                 // Screen is narrower than the image: excess width is cropped equally left and
                 // right, e.g. 640x480 on 1000x1000 gives width 1333.3 and U 0.125..0.875.
-                float width = ((float)textureWidth * (float) screenHeight) / (float)textureHeight;
-                viewportRatio = (1.0f - ((float)screenWidth / width)) / 2.0f;
+                float width = (textureWidth * screenHeight) / textureHeight;
+                viewportRatio = (1.0f - (screenWidth / width)) / 2.0f;
                 xCoordMax = 1.0f - viewportRatio;
                 xCoord = viewportRatio;
             }
