@@ -30,7 +30,7 @@ public class TargetImageUpdate : MonoSingleton<TargetImageUpdate> {
     private List<TargetImageJson> updateList = new List<TargetImageJson>();
 
     /// <summary>
-    /// Declared but not filled by the shown code.
+    /// Declared but never filled.
     /// </summary>
     private List<TargetImageJson> errorList = new List<TargetImageJson>();
 

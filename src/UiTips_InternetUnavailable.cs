@@ -36,8 +36,8 @@ public class UiTips_InternetUnavailable : BaseUI
     {
         mUserModel = ModelMgr.Instance.GetModel<UserModel>();
         mask = transform.Find("Mask").GetComponent<Image>();
-        // A zero-duration fade hides the mask at once, then line 696 fades it to half opacity 0.1s
-        // later.
+        // A zero-duration fade hides the mask at once; the fade below takes it to half opacity
+        // 0.1s later.
         mask.DOFade(0, 0);
         uIAnimation = transform.Find("Panel").gameObject.AddComponent<UIAnimation>();
         uIAnimation.OpenUIAnimation(PanelShouStyle.CenterScaleBigNomal, this.UIChangedEvent);
